@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Empty component with no members.
+/// </summary>
+public class ShipSelection : MonoBehaviour {
+}
