@@ -11,6 +11,7 @@ using UnityEngine.Purchasing;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GameAnalyticsSDK;
+using AndroidNotificationsPlugin;
 
 public class UserManager
 {

@@ -1,0 +1,196 @@
+// The typed commands of the host: show, click PATH, type PATH TEXT, toggle PATH, slide PATH VALUE,
+// drag PATH X Y, wait SECONDS, quit. Each prints what changed on screen. Tests call the same
+// methods.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    /// <summary>One frame at the speed of the real clock (30 frames a second).</summary>
+    public static void RealFrame()
+    {
+        Engine.Frame();
+        Thread.Sleep(1000 / 30);
+    }
+
+    /// <summary>Runs one typed command; false after quit.</summary>
+    public static bool Run(string line, TextWriter output)
+    {
+        string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+            return true;
+        string rest = parts.Length > 1 ? parts[1] : string.Empty;
+        List<string> before = Screen();
+        try
+        {
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "show":
+                    foreach (string item in before)
+                        output.WriteLine(item);
+                    return true;
+                case "click":
+                    Click(rest);
+                    break;
+                case "type":
+                    int space = rest.IndexOf(' ');
+                    Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? string.Empty : rest.Substring(space + 1));
+                    break;
+                case "toggle":
+                    Toggle(rest);
+                    break;
+                case "slide":
+                    string[] slide = rest.Split(' ');
+                    Slide(slide[0], float.Parse(slide[1], CultureInfo.InvariantCulture));
+                    break;
+                case "drag":
+                    string[] drag = rest.Split(' ');
+                    Drag(drag[0], float.Parse(drag[1], CultureInfo.InvariantCulture), float.Parse(drag[2], CultureInfo.InvariantCulture));
+                    break;
+                case "wait":
+                    float seconds = float.Parse(rest, CultureInfo.InvariantCulture);
+                    for (int i = 0; i < seconds * 30; i++)
+                        RealFrame();
+                    break;
+                default:
+                    output.WriteLine("unknown command: " + parts[0]);
+                    return true;
+            }
+        }
+        catch (Exception ex)
+        {
+            output.WriteLine("error: " + ex.Message);
+            return true;
+        }
+        RealFrame();
+        List<string> after = Screen();
+        foreach (string item in before.Except(after))
+            output.WriteLine("- " + item);
+        foreach (string item in after.Except(before))
+            output.WriteLine("+ " + item);
+        return true;
+    }
+
+    /// <summary>An active object by its name path from a root, or by the end of its path.</summary>
+    public static GameObject Find(string path)
+    {
+        GameObject found = Engine.Find(path);
+        if (found != null && found.activeInHierarchy)
+            return found;
+        foreach (Transform item in Walk())
+        {
+            string full = PathOf(item);
+            if (full == path || full.EndsWith("/" + path))
+                return item.gameObject;
+        }
+        if (found != null)
+            return found;
+        throw new ArgumentException("no object " + path);
+    }
+
+    public static void Click(string path)
+    {
+        GameObject target = Find(path);
+        var data = new PointerEventData(EventSystem.current);
+        foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
+            handler.OnPointerClick(data);
+    }
+
+    public static void Type(string path, string text)
+    {
+        InputField field = Find(path).GetComponent<InputField>();
+        field.text = text;
+        field.onEndEdit.Invoke(field.text);
+    }
+
+    public static void Toggle(string path)
+    {
+        Toggle toggle = Find(path).GetComponent<Toggle>();
+        toggle.isOn = !toggle.isOn;
+    }
+
+    public static void Slide(string path, float value)
+    {
+        Find(path).GetComponent<Slider>().value = value;
+    }
+
+    public static void Drag(string path, float x, float y)
+    {
+        GameObject target = Find(path);
+        var data = new PointerEventData(EventSystem.current);
+        data.position = new Vector2(x, y);
+        foreach (IBeginDragHandler handler in target.GetComponents<IBeginDragHandler>())
+            handler.OnBeginDrag(data);
+        foreach (IDragHandler handler in target.GetComponents<IDragHandler>())
+            handler.OnDrag(data);
+        foreach (IEndDragHandler handler in target.GetComponents<IEndDragHandler>())
+            handler.OnEndDrag(data);
+    }
+
+    /// <summary>Every active object that shows something: its path with its text or control.</summary>
+    public static List<string> Screen()
+    {
+        var lines = new List<string>();
+        foreach (Transform item in Walk())
+        {
+            var line = new StringBuilder();
+            Text text = item.GetComponent<Text>();
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+                line.Append(" \"" + text.text.Replace("\n", " ") + "\"");
+            Button button = item.GetComponent<Button>();
+            if (button != null)
+                line.Append(button.interactable ? " [button]" : " [button off]");
+            Toggle toggle = item.GetComponent<Toggle>();
+            if (toggle != null)
+                line.Append(toggle.isOn ? " [x]" : " [ ]");
+            InputField field = item.GetComponent<InputField>();
+            if (field != null)
+                line.Append(" [input \"" + field.text + "\"]");
+            Slider slider = item.GetComponent<Slider>();
+            if (slider != null)
+                line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
+            if (line.Length > 0)
+                lines.Add(PathOf(item) + line);
+        }
+        return lines;
+    }
+
+    /// <summary>The texts on screen joined, for tests that look for a message.</summary>
+    public static string ScreenText()
+    {
+        return string.Join("\n", Screen());
+    }
+
+    static IEnumerable<Transform> Walk()
+    {
+        var roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToList();
+        foreach (Transform root in roots)
+            foreach (Transform item in WalkFrom(root))
+                yield return item;
+    }
+
+    static IEnumerable<Transform> WalkFrom(Transform item)
+    {
+        if (!item.gameObject.activeInHierarchy)
+            yield break;
+        yield return item;
+        for (int i = 0; i < item.childCount; i++)
+            foreach (Transform child in WalkFrom(item.GetChild(i)))
+                yield return child;
+    }
+
+    public static string PathOf(Transform item)
+    {
+        return item.parent == null ? item.name : PathOf(item.parent) + "/" + item.name;
+    }
+}

@@ -1,0 +1,204 @@
+// Stand-in for the game's server: its tables (ships and modules, levels, achievements, daily bonus).
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    /// <summary>
+    /// The server's fixed tables. Ship ids are the indexes of ShpsList.ShipsPrefabls and module ids
+    /// the ShipModule.ModuleId values on each ship prefab, so the scenes' ships must use these.
+    /// </summary>
+    public static class Catalogue
+    {
+        /// <summary>
+        /// Version of the ship data batch (GameEntryManager keeps the highest it saw).
+        /// </summary>
+        public const uint ShipDataVersion = 1;
+
+        public const int StartCredits = 5000;
+        public const int StartGold = 50;
+        public const ushort StartShip = 0;
+
+        public class Module
+        {
+            public byte Id;
+            public uint Credits;
+            public uint Boost;
+            public long DeliveryTime;
+            public Dictionary<byte, int> Loot = new Dictionary<byte, int>();
+        }
+
+        public class Ship
+        {
+            public ushort Id;
+            public uint Credits;
+            public uint Boost;
+            public long DeliveryTime;
+            public byte BR;
+            public List<Module> Modules = new List<Module>();
+        }
+
+        public static readonly List<Ship> Ships = MakeShips();
+
+        private static List<Ship> MakeShips()
+        {
+            List<Ship> ships = new List<Ship>();
+            // Ship 0 is every account's first ship; the others cost more and take longer to come.
+            uint[] prices = { 0, 3000, 6000, 10000, 15000, 25000 };
+            for (ushort id = 0; id < prices.Length; ++id)
+            {
+                Ship ship = new Ship();
+                ship.Id = id;
+                ship.Credits = prices[id];
+                ship.Boost = (uint)(10 * id);
+                ship.DeliveryTime = 0;
+                ship.BR = (byte)(id + 1);
+                for (byte m = 0; m < 6; ++m)
+                {
+                    Module module = new Module();
+                    module.Id = m;
+                    module.Credits = (uint)(500 + 250 * m + 500 * id);
+                    module.Boost = (uint)(5 + 5 * m + 5 * id);
+                    module.DeliveryTime = 60 * (m + 1) * (id + 1);
+                    // Modules 2 and up also take base loot (ids 0 to 3).
+                    if (m >= 2)
+                    {
+                        module.Loot[(byte)(m % 4)] = 1 + id / 2;
+                    }
+                    if (m >= 4)
+                    {
+                        module.Loot[(byte)((m + 1) % 4)] = 1;
+                    }
+                    ship.Modules.Add(module);
+                }
+                ships.Add(ship);
+            }
+            return ships;
+        }
+
+        public static Ship FindShip(int id)
+        {
+            return Ships.Find(ship => ship.Id == id);
+        }
+
+        //==============================
+        // Levels: experience needed within each level and the reward for reaching the next.
+        //==============================
+
+        public const byte MaxLevel = 20;
+
+        /// <summary>
+        /// Experience needed to go from level to level + 1; 0 at the top level.
+        /// </summary>
+        public static uint NextLevelExp(byte level)
+        {
+            if (level >= MaxLevel)
+            {
+                return 0;
+            }
+            return (uint)(500 + 250 * (level - 1));
+        }
+
+        public static int LevelCreditsReward(byte new_level)
+        {
+            return 1000 * new_level;
+        }
+
+        public static int LevelGoldReward(byte new_level)
+        {
+            return 5 * new_level;
+        }
+
+        //==============================
+        // Achievements: the same ids, goals and rewards as the client's GameEntryManager.
+        //==============================
+
+        public class AchievementInfo
+        {
+            public byte Id;
+            public uint EndVal;
+            public int GoldReward;
+            public int ExpReward;
+
+            public AchievementInfo(byte id, uint end_val, int gold, int exp)
+            {
+                Id = id;
+                EndVal = end_val;
+                GoldReward = gold;
+                ExpReward = exp;
+            }
+        }
+
+        public static readonly Dictionary<byte, AchievementInfo> Achievements = MakeAchievements();
+
+        private static Dictionary<byte, AchievementInfo> MakeAchievements()
+        {
+            AchievementInfo[] list =
+            {
+                new AchievementInfo(0, 5, 15, 100),
+                new AchievementInfo(1, 1, 10, 50),
+                new AchievementInfo(3, 15, 10, 50),
+                new AchievementInfo(4, 1, 20, 50),
+                new AchievementInfo(5, 1, 10, 10),
+                new AchievementInfo(6, 1, 20, 25),
+                new AchievementInfo(7, 1, 50, 250),
+                new AchievementInfo(8, 5, 250, 500),
+                new AchievementInfo(11, 10, 10, 20),
+                new AchievementInfo(12, 10, 10, 10),
+                new AchievementInfo(14, 5, 5, 10),
+                new AchievementInfo(15, 5, 5, 15),
+                new AchievementInfo(16, 500, 250, 1500),
+                new AchievementInfo(17, 1000, 10, 15),
+                new AchievementInfo(19, 1, 5, 5),
+                new AchievementInfo(20, 1, 5, 50),
+                new AchievementInfo(22, 1, 5, 25),
+                new AchievementInfo(23, 1, 15, 50),
+                new AchievementInfo(25, 1, 0, 0),
+                new AchievementInfo(26, 1, 0, 0),
+                new AchievementInfo(27, 1, 0, 0),
+                new AchievementInfo(28, 1, 0, 0),
+                new AchievementInfo(29, 1, 0, 0),
+            };
+            Dictionary<byte, AchievementInfo> result = new Dictionary<byte, AchievementInfo>();
+            foreach (AchievementInfo info in list)
+            {
+                result[info.Id] = info;
+            }
+            return result;
+        }
+
+        // Achievement ids the stand-in counts outside battles.
+        public const byte AchievementAddFriends = 5;
+        public const byte AchievementCraft = 14;
+        public const byte AchievementBuyModules = 15;
+        public const byte AchievementBuyShips = 19;
+        public const byte AchievementTop10000 = 25;
+        public const byte AchievementTop1000 = 26;
+        public const byte AchievementTop100 = 27;
+        public const byte AchievementTop10 = 28;
+        public const byte AchievementPurchase = 29;
+
+        //==============================
+        // Daily bonus: a week of rewards; a claim more than a day after the bonus came starts over.
+        //==============================
+
+        public const long DailyBonusPeriod = 24 * 60 * 60;
+        public const byte DailyBonusCount = 7;
+
+        public static int DailyBonusCredits(byte id)
+        {
+            return 500 * (id + 1);
+        }
+
+        public static int DailyBonusGold(byte id)
+        {
+            return id == DailyBonusCount - 1 ? 25 : 2 * (id + 1);
+        }
+
+        public static Dictionary<byte, int> DailyBonusLoot(byte id)
+        {
+            Dictionary<byte, int> loot = new Dictionary<byte, int>();
+            loot[(byte)(id % 4)] = 1 + id / 2;
+            return loot;
+        }
+    }
+}

@@ -1,0 +1,155 @@
+// Stand-in for UnityEngine.PlayerPrefs: key/values kept in a file in Application.persistentDataPath.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        private const string FileName = "PlayerPrefs.json";
+        private static readonly object gate = new object();
+        private static Dictionary<string, string> values;
+        private static string loadedFrom;
+
+        private static Dictionary<string, string> Values()
+        {
+            string dir = Application.persistentDataPath;
+            if (values == null || loadedFrom != dir)
+            {
+                loadedFrom = dir;
+                values = new Dictionary<string, string>();
+                string file = Path.Combine(dir, FileName);
+                if (File.Exists(file))
+                {
+                    try
+                    {
+                        values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogWarning("PlayerPrefs: cannot read " + file + ": " + e.Message);
+                    }
+                }
+            }
+            return values;
+        }
+
+        internal static void Reload()
+        {
+            lock (gate)
+                values = null;
+        }
+
+        private static void Put(string key, string value)
+        {
+            lock (gate)
+            {
+                Values()[key] = value;
+                Save();
+            }
+        }
+
+        private static string Get(string key)
+        {
+            lock (gate)
+            {
+                string v;
+                return Values().TryGetValue(key, out v) ? v : null;
+            }
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Put(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            Put(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Put(key, "s:" + value);
+        }
+
+        public static int GetInt(string key)
+        {
+            return GetInt(key, 0);
+        }
+
+        public static int GetInt(string key, int defaultValue)
+        {
+            string v = Get(key);
+            int result;
+            if (v != null && v.StartsWith("i:") && int.TryParse(v.Substring(2), NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
+                return result;
+            return defaultValue;
+        }
+
+        public static float GetFloat(string key)
+        {
+            return GetFloat(key, 0f);
+        }
+
+        public static float GetFloat(string key, float defaultValue)
+        {
+            string v = Get(key);
+            float result;
+            if (v != null && v.StartsWith("f:") && float.TryParse(v.Substring(2), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+                return result;
+            return defaultValue;
+        }
+
+        public static string GetString(string key)
+        {
+            return GetString(key, "");
+        }
+
+        public static string GetString(string key, string defaultValue)
+        {
+            string v = Get(key);
+            if (v != null && v.StartsWith("s:"))
+                return v.Substring(2);
+            return defaultValue;
+        }
+
+        public static bool HasKey(string key)
+        {
+            return Get(key) != null;
+        }
+
+        public static void DeleteKey(string key)
+        {
+            lock (gate)
+            {
+                if (Values().Remove(key))
+                    Save();
+            }
+        }
+
+        public static void DeleteAll()
+        {
+            lock (gate)
+            {
+                Values().Clear();
+                Save();
+            }
+        }
+
+        public static void Save()
+        {
+            lock (gate)
+            {
+                Dictionary<string, string> v = Values();
+                string file = Path.Combine(loadedFrom, FileName);
+                string temp = file + ".tmp";
+                File.WriteAllText(temp, JsonSerializer.Serialize(v));
+                File.Move(temp, file, true);
+            }
+        }
+    }
+}

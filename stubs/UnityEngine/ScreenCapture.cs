@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.ScreenCapture: no renderer, so a capture is a blank 1x1 PNG.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class ScreenCapture
+    {
+        private static readonly byte[] png = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+        internal static byte[] BlankPng()
+        {
+            return (byte[])png.Clone();
+        }
+
+        // A relative path is taken from the persistent data folder, as on mobile players.
+        public static void CaptureScreenshot(string filename)
+        {
+            string path = Path.IsPathRooted(filename) ? filename : Path.Combine(Application.persistentDataPath, filename);
+            string dir = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(dir))
+                Directory.CreateDirectory(dir);
+            File.WriteAllBytes(path, BlankPng());
+        }
+
+        public static void CaptureScreenshot(string filename, int superSize)
+        {
+            CaptureScreenshot(filename);
+        }
+
+        public static Texture2D CaptureScreenshotAsTexture()
+        {
+            return new Texture2D(Screen.width, Screen.height);
+        }
+    }
+}
