@@ -156,6 +156,9 @@ public static class Commands
             InputField field = item.GetComponent<InputField>();
             if (field != null)
                 line.Append(" [input \"" + field.text + "\"]");
+            ProgressBar bar = item.GetComponent<ProgressBar>();
+            if (bar != null)
+                line.Append(" [progress " + bar.Value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             Slider slider = item.GetComponent<Slider>();
             if (slider != null)
                 line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");

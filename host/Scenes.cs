@@ -27,6 +27,9 @@ public static partial class Scenes
         RegisterBattle();
     }
 
+    /// <summary>Seconds a lock screen waits for the server's answer before the game resets.</summary>
+    public const float LockRestartTime = 30;
+
     static partial void RegisterBattle();
     static partial void AddSocial(HangarParts hangar);
     static partial void AddProfile(HangarParts hangar);
@@ -80,7 +83,10 @@ public static partial class Scenes
     {
         Transform window = Ui.Obj("LanguageWnd", parent, false).transform;
         LanguageWndScript script = Ui.Add<LanguageWndScript>("Panel", window);
-        Ui.Fill(script);
+        script.EnglishButton = Ui.Button("English", script.transform);
+        script.EnglishButton.GetComponentInChildren<Text>(true).text = "English";
+        script.RussianButton = Ui.Button("Russian", script.transform);
+        script.RussianButton.GetComponentInChildren<Text>(true).text = "Русский";
         script.ResetgameOnLangChange = resetGame;
         return script;
     }
@@ -89,8 +95,8 @@ public static partial class Scenes
     {
         Transform canvas = Ui.Obj("LockCanvas").transform;
         LockScreen script = Ui.Add<LockScreen>("LockScreen", canvas);
-        script.RestartTime = 30;
-        Ui.Text("Wait", canvas, "...");
+        script.RestartTime = LockRestartTime;
+        Ui.Text("Wait", script.transform, "...");
     }
 
     static void Hangar()

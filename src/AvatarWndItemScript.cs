@@ -234,7 +234,8 @@ public class AvatarWndItemScript : MonoBehaviour
   /// </summary>
   private void UpdateAvailableState()
   {
-    bool is_available = false;
+    // Default avatars are always available; level and bonus ones are checked below.
+    bool is_available = Type == AvatarType.Default;
 
     // A level avatar unlocks once the player's level reaches AvailableLevel, for example level 7
     // unlocks it at 7 or more.

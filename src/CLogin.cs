@@ -15,6 +15,6 @@ public class CLogin
     {
         Id = id;
         Password = password;
-        ClientVersion = NetworkManager.GetClientVersion();
+        ClientVersion = NetworkManager.CLIENT_VERSION;
     }
 }

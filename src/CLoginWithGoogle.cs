@@ -13,6 +13,6 @@ public class CLoginWithGoogle
     public CLoginWithGoogle(string auth_code)
     {
         AuthCode = auth_code;
-        ClientVersion = NetworkManager.GetClientVersion();
+        ClientVersion = NetworkManager.CLIENT_VERSION;
     }
 }

@@ -13,6 +13,6 @@ public class CRegister
     public CRegister(long password)
     {
         Password = password;
-        ClientVersion = NetworkManager.GetClientVersion();
+        ClientVersion = NetworkManager.CLIENT_VERSION;
     }
 }

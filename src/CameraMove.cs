@@ -33,6 +33,7 @@ public class CameraMove : MonoBehaviour
     private Camera ThisCamera;
     private bool IsMouseDragging = false;
     private bool IsMouseDragStarted = false;
+    private bool IsPointDrag = false;
     private Vector2 LastMousePosition;
 
     void Awake()
@@ -42,13 +43,13 @@ public class CameraMove : MonoBehaviour
 
     void Update()
     {
+        // is_moving locks the player's drag and zoom only; following goes on (the training
+        // freezes the view while the camera still follows the ship or the target).
         if (!is_moving)
         {
             IsMouseDragging = false;
-            return;
         }
-
-        if (Input.touchCount >= 2)
+        else if (Input.touchCount >= 2)
         {
             Touch touch_zero = Input.GetTouch(0);
             Touch touch_one = Input.GetTouch(1);
@@ -95,9 +96,13 @@ public class CameraMove : MonoBehaviour
         {
             IsMouseDragging = true;
             IsMouseDragStarted = false;
+            // A press on a ship's moving point drags the point (DragAndDrop), not the view.
+            IsPointDrag = IsOnMovingPoint(mouse_position);
             LastMousePosition = mouse_position;
             return;
         }
+        if (IsPointDrag)
+            return;
 
         Vector2 delta = mouse_position - LastMousePosition;
         // Small shakes of a press are not a drag, so a tap does not stop following.
@@ -110,6 +115,21 @@ public class CameraMove : MonoBehaviour
         {
             Pan(delta);
         }
+    }
+
+    bool IsOnMovingPoint(Vector2 screen_position)
+    {
+        foreach (DragAndDrop point in FindObjectsOfType<DragAndDrop>())
+        {
+            Collider2D point_collider = point.GetComponent<Collider2D>();
+            if (!point.enabled || point_collider == null || ThisCamera == null)
+                continue;
+            Vector3 screen = screen_position;
+            screen.z = point.transform.position.z - transform.position.z;
+            if (point_collider.OverlapPoint(ThisCamera.ScreenToWorldPoint(screen)))
+                return true;
+        }
+        return false;
     }
 
     /// <summary>

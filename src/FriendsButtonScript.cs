@@ -20,8 +20,8 @@ public class FriendsButtonScript : MonoBehaviour
     void Start ()
     {
         FriendsWindowButton.onClick.AddListener(OnClickFriendsWindow);
-		IncomingFriendsCounter.SetActive(false);
 		IncomFriendsCounterText = IncomingFriendsCounter.GetComponentInChildren<Text>();
+		IncomingFriendsCounter.SetActive(false);
     }
 
     private void OnClickFriendsWindow()

@@ -107,7 +107,7 @@ public class LoadingScene : MonoBehaviour
 
         if (!UserManager.GetInstance().IsLanguageSet())
         {
-            LanguageWnd.GetComponentInChildren<LanguageWndScript>().ResetgameOnLangChange = false;
+            LanguageWnd.GetComponentInChildren<LanguageWndScript>(true).ResetgameOnLangChange = false;
             LanguageWnd.gameObject.SetActive(true);
         }
 

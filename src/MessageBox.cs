@@ -34,9 +34,10 @@ public class MessageBox : MonoBehaviour
         // With neither Yes nor No enabled the WhatEver button is forced on, so the box always has
         // at least one way to close.
         WhatEverBtn.gameObject.SetActive(Current.IsWhatEver || (!Current.IsYes && !Current.IsNo));
-        YesBtn.GetComponentInChildren<Text>().text = Current.YesText != string.Empty ? Current.YesText : LocalizationManager.GetInstance().GetText("MB_DEFAULT_YES_BTN");
-        NoBtn.GetComponentInChildren<Text>().text = Current.NoText != string.Empty ? Current.NoText : LocalizationManager.GetInstance().GetText("MB_DEFAULT_NO_BTN");
-        WhatEverBtn.GetComponentInChildren<Text>().text = Current.WhatEverText != string.Empty ? Current.WhatEverText : LocalizationManager.GetInstance().GetText("MB_DEFAULT_WHATEVER_BTN");
+        // The labels of the buttons just hidden are set too, so inactive children are searched.
+        YesBtn.GetComponentInChildren<Text>(true).text = Current.YesText != string.Empty ? Current.YesText : LocalizationManager.GetInstance().GetText("MB_DEFAULT_YES_BTN");
+        NoBtn.GetComponentInChildren<Text>(true).text = Current.NoText != string.Empty ? Current.NoText : LocalizationManager.GetInstance().GetText("MB_DEFAULT_NO_BTN");
+        WhatEverBtn.GetComponentInChildren<Text>(true).text = Current.WhatEverText != string.Empty ? Current.WhatEverText : LocalizationManager.GetInstance().GetText("MB_DEFAULT_WHATEVER_BTN");
         if (Current.Header == string.Empty)
         {
             HeaderSeparator.gameObject.SetActive(false);

@@ -22,21 +22,9 @@ public class NetworkManager
     }
 
     /// <summary>
-    /// Version sent with registration and login; the environment variable GAME_CLIENT_VERSION
-    /// overrides it (an outdated client can be tried so).
+    /// Version sent with registration and login; the server refuses versions below its minimum.
     /// </summary>
     public const int CLIENT_VERSION = 1;
-
-    public static int GetClientVersion()
-    {
-        string value = Environment.GetEnvironmentVariable("GAME_CLIENT_VERSION");
-        int version;
-        if (!string.IsNullOrEmpty(value) && int.TryParse(value, out version))
-        {
-            return version;
-        }
-        return CLIENT_VERSION;
-    }
 
     public delegate void ConnectionEncrypted();
     public event ConnectionEncrypted OnConnectionEncrypted;

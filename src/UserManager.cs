@@ -2481,7 +2481,7 @@ public class UserManager
 
     private bool initSceneFinished = false;
     private int trainingStep = 0;
-    private int hangarHintId = -1;
+    private int hangarHintId = 0;
     private bool isBattleHintShown = false;
 
     public bool IsInitSceneFinished()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -34,13 +35,31 @@ public sealed class Game : IDisposable
         return dir;
     }
 
-    /// <summary>Starts the game as the player does: a clean engine and the Loading scene.</summary>
+    /// <summary>
+    /// Starts the game as the player does, as a new run of the program: a clean engine, the game's
+    /// process-wide state cleared, and the Loading scene.
+    /// </summary>
     public void Start()
     {
-        Stop();
-        Engine.Reset();
+        Quit();
         Scenes.RegisterAll();
         SceneManager.LoadScene("Loading");
+    }
+
+    /// <summary>Ends the run as the program's exit would (saved files can then be edited).</summary>
+    public void Quit()
+    {
+        Engine.Reset();
+        Stop();
+    }
+
+    /// <summary>A new server on the same port and data, after Server.Stop (the server back up).</summary>
+    public void RestartServer()
+    {
+        int port = Server.Port;
+        Server.Stop();
+        Server = new Server(port, ServerDir);
+        Server.Start();
     }
 
     /// <summary>Runs frames until the condition holds; fails the test past the bound.</summary>
@@ -54,13 +73,28 @@ public sealed class Game : IDisposable
         return Commands.ScreenText().Contains(text);
     }
 
+    /// <summary>An active object at that path (or path end) is on screen.</summary>
+    public bool Has(string path)
+    {
+        try
+        {
+            return Commands.Find(path).activeInHierarchy;
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
+
     public string Scene()
     {
         return SceneManager.GetActiveScene().name;
     }
 
+    /// <summary>Clicks after one frame, so a window that just opened has run its Start.</summary>
     public void Click(string path)
     {
+        Engine.Frame();
         Commands.Click(path);
         Engine.Frame();
     }
@@ -71,32 +105,70 @@ public sealed class Game : IDisposable
         Engine.Frame();
     }
 
+    public static string Text(string key)
+    {
+        return LocalizationManager.GetInstance()?.GetText(key) ?? key;
+    }
+
     /// <summary>
-    /// Waits for the hangar. A new account is sent to the training scene first; it is marked
-    /// finished as the training's end does, which restarts the game into the hangar.
+    /// Waits for the hangar. The loading screen asks a new account for its language (English is
+    /// chosen) and sends it to the training scene first; the training is marked finished as its end
+    /// does, which restarts the game into the hangar.
     /// </summary>
     public void ToHangar()
     {
-        Until(() => Scene() == "Hangar" || Scene() == "Controller", "the first scene after loading");
+        Until(() => Scene() == "Hangar" || Scene() == "Controller" || Has("LanguageWnd/Panel"), "the first scene after loading");
+        if (Has("LanguageWnd/Panel"))
+        {
+            Click("LanguageWnd/Panel/English");
+            Until(() => Scene() == "Hangar" || Scene() == "Controller", "the first scene after the language");
+        }
         if (Scene() == "Controller")
         {
+            // The hangar tutorial is passed too, so it does not lock the hangar (ShipsTests run it).
+            UserManager.GetInstance().SaveCurrentHint(int.MaxValue);
             UserManager.GetInstance().InitSceneFinished();
             Until(() => Scene() == "Hangar", "the hangar");
         }
         Until(() => Engine.Find("Canvas/Profile") != null, "the hangar's objects");
     }
 
+    /// <summary>
+    /// Ends the session and clears what a new process would not have: the managers kept across
+    /// resets (localization, reminders, the store connection) and the static flags of UserManager.
+    /// </summary>
     static void Stop()
     {
         if (UserManager.GetInstance() != null)
             UserManager.GetInstance().Stop();
         NetworkManager.GetInstance()?.Stop();
+        UserManager.ResetLockScreenCount();
+        SetStatic(typeof(UserManager), "IsGoogleAccount", false);
+        LocalizationManager.Instance = null;
+        SetStatic(typeof(UserManager).Assembly.GetType("AndroidNotificationsPlugin.PendingEventsManager"), "Instance", null);
+        IAPManager.Instance = null;
+        SetStatic(typeof(IAPManager), "m_StoreController", null);
+        SetStatic(typeof(IAPManager), "m_StoreExtensionProvider", null);
+    }
+
+    static void SetStatic(System.Type type, string name, object value)
+    {
+        type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
     }
 
     public void Dispose()
     {
-        Stop();
-        Engine.Reset();
+        Quit();
         Server.Stop();
+        foreach (string dir in new[] { ServerDir, ClientDir })
+        {
+            try
+            {
+                Directory.Delete(dir, true);
+            }
+            catch (Exception)
+            {
+            }
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace GameServer
         public byte AvatarId = 0;
         public byte CallsignId = 0xFF;
 
-        public Dictionary<byte, int> Loot = new Dictionary<byte, int>();
+        public Dictionary<byte, int> Loot = new Dictionary<byte, int>(Catalogue.StartLoot);
 
         public Dictionary<ushort, OwnedShip> Ships = new Dictionary<ushort, OwnedShip>();
         public ushort CurrentShip = 0;

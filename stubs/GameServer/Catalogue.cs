@@ -37,6 +37,11 @@ namespace GameServer
             public List<Module> Modules = new List<Module>();
         }
 
+        /// <summary>
+        /// Loot of a new account: what the hangar tutorial's craft (loot 7) and module 2 need.
+        /// </summary>
+        public static readonly Dictionary<byte, int> StartLoot = new Dictionary<byte, int> { { 1, 3 }, { 2, 1 }, { 3, 2 } };
+
         public static readonly List<Ship> Ships = MakeShips();
 
         private static List<Ship> MakeShips()
@@ -72,6 +77,8 @@ namespace GameServer
                 }
                 ships.Add(ship);
             }
+            // The hangar tutorial crafts loot 7 for the starter ship's module 0 (InventoryHint).
+            ships[StartShip].Modules[0].Loot[7] = 1;
             return ships;
         }
 

@@ -8,8 +8,9 @@ namespace GameServer
     /// <summary>
     /// dotnet run --project stubs/GameServer
     /// Listens on 127.0.0.1 at the port of GAME_SERVER ("host:port", default 7777; the host part is
-    /// ignored) and keeps its state in the GAME_SERVER_DATA folder (default ./server-data). Runs
-    /// until killed or until standard input closes.
+    /// ignored) and keeps its state in the GAME_SERVER_DATA folder (default ./server-data).
+    /// GAME_MIN_CLIENT_VERSION sets the oldest client version accepted. Runs until killed or until
+    /// standard input closes.
     /// </summary>
     public static class Program
     {
@@ -25,6 +26,11 @@ namespace GameServer
             }
 
             Server server = new Server(port, data_dir);
+            int min_version;
+            if (int.TryParse(Environment.GetEnvironmentVariable("GAME_MIN_CLIENT_VERSION"), out min_version))
+            {
+                server.MinClientVersion = min_version;
+            }
             server.Start();
             Console.WriteLine("Game server stand-in listening on 127.0.0.1:" + server.Port + ", data in " + data_dir);
 

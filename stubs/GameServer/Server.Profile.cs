@@ -362,7 +362,7 @@ namespace GameServer
         // Profile
         //==============================
 
-        public const int MaxNameLength = 16;
+        public const int MaxNameLength = 20;
 
         void Handle(Session s, CChangeUserName cmd)
         {

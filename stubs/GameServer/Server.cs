@@ -238,7 +238,11 @@ namespace GameServer
                 if (session.AccountId != 0)
                 {
                     RunHooks(SessionClosedHooks, session);
-                    Save();
+                    // A stopped server has saved already (its folder may be gone).
+                    if (IsRunning)
+                    {
+                        Save();
+                    }
                 }
             }
         }

@@ -10,8 +10,9 @@
 //                                       count to 0, time scale to 1, targetFrameRate to -1, clears input,
 //                                       and reloads PlayerPrefs from the current GAME_DATA_DIR.
 //                                       Registered scenes are kept.
-//   Engine.Frame()                      runs one frame: pending scene loads/unloads, Start, Update,
-//                                       coroutines, Invoke, LateUpdate, OnPostRender (main camera),
+//   Engine.Frame()                      runs one frame: pending scene loads/unloads, Start,
+//                                       OnMouseDown (3D collider under the mouse), Update, coroutines, Invoke,
+//                                       LateUpdate, OnPostRender (main camera),
 //                                       WaitForEndOfFrame, destroys due, input Down/Up cleared, time
 //                                       advanced by Time.deltaTime.
 //   Engine.RunSeconds(float seconds)    frames for that much game time (unscaled frame steps).
@@ -160,6 +161,7 @@ namespace UnityEngine
         {
             ApplySceneOps();
             RunStarts();
+            SendMouseDown();
             foreach (Behaviour b in behaviours.ToArray())
             {
                 if (b.running && b.started && !b.destroyed)
@@ -190,6 +192,35 @@ namespace UnityEngine
             Time.gameTime = (float)gameTime;
             Time.unscaledGameTime = (float)unscaledTime;
             Time.frames++;
+        }
+
+        // OnMouseDown as Unity sends it: on the frame the left button goes down, to the behaviours
+        // of the nearest enabled 3D collider under the mouse, cast from the main camera.
+        private static void SendMouseDown()
+        {
+            Camera main = Camera.main;
+            if (main == null || !Input.GetMouseButtonDown(0))
+                return;
+            Ray ray = main.ScreenPointToRay(Input.mousePosition);
+            Collider nearest = null;
+            float distance = float.MaxValue;
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                RaycastHit hit;
+                if (c.Raycast(ray, out hit, float.MaxValue) && hit.distance < distance)
+                {
+                    distance = hit.distance;
+                    nearest = c;
+                }
+            }
+            if (nearest == null)
+                return;
+            foreach (Component c in nearest.gameObject.components.ToArray())
+            {
+                Behaviour b = c as Behaviour;
+                if (b != null && b.running && !b.destroyed)
+                    SendMessageTo(b, "OnMouseDown");
+            }
         }
 
         public static void RunSeconds(float seconds)

@@ -14,10 +14,11 @@ namespace UnityEngine
             return (byte[])png.Clone();
         }
 
-        // A relative path is taken from the persistent data folder, as on mobile players.
+        // A relative path is taken from the working directory, as on the desktop players
+        // (Application.platform is a desktop one here; mobile players use the persistent data folder).
         public static void CaptureScreenshot(string filename)
         {
-            string path = Path.IsPathRooted(filename) ? filename : Path.Combine(Application.persistentDataPath, filename);
+            string path = Path.GetFullPath(filename);
             string dir = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(dir))
                 Directory.CreateDirectory(dir);
