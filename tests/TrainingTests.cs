@@ -195,6 +195,7 @@ public class TrainingTests
             modules[2] = 0;
             game.Server.Save();
         }
+        UserManager.GetInstance().SaveCurrentHint(0);
         game.Start();
         game.ToHangar();
         WaitHint(game, "HH_1_8");
