@@ -1,6 +1,6 @@
 // The typed commands of the host: show, click PATH, type PATH TEXT, toggle PATH, slide PATH VALUE,
-// drag PATH X Y, wait SECONDS, quit. Each prints what changed on screen. Tests call the same
-// methods.
+// drag PATH X Y, wait SECONDS, mouse down|up X Y|PATH, pinch PIXELS, key KEYCODE, quit. Each
+// prints what changed on screen. Tests call the same methods.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,6 +14,8 @@ using UnityEngine.UI;
 
 public static class Commands
 {
+    static List<string> shown;
+
     /// <summary>One frame at the speed of the real clock (30 frames a second).</summary>
     public static void RealFrame()
     {
@@ -28,7 +30,8 @@ public static class Commands
         if (parts.Length == 0)
             return true;
         string rest = parts.Length > 1 ? parts[1] : string.Empty;
-        List<string> before = Screen();
+        // Changes are shown against the screen last printed, so those made between commands show too.
+        List<string> before = shown ?? Screen();
         try
         {
             switch (parts[0])
@@ -36,7 +39,7 @@ public static class Commands
                 case "quit":
                     return false;
                 case "show":
-                    foreach (string item in before)
+                    foreach (string item in shown = Screen())
                         output.WriteLine(item);
                     return true;
                 case "click":
@@ -62,6 +65,31 @@ public static class Commands
                     for (int i = 0; i < seconds * 30; i++)
                         RealFrame();
                     break;
+                case "mouse": // mouse down|up X Y (screen point) or mouse down|up PATH (an object in the world)
+                    string[] mouse = rest.Split(' ');
+                    Vector3 at = mouse.Length > 2 ? new Vector3(float.Parse(mouse[1], CultureInfo.InvariantCulture), float.Parse(mouse[2], CultureInfo.InvariantCulture))
+                        : Camera.main.WorldToScreenPoint(Find(mouse[1]).transform.position), from = Input.mousePosition;
+                    for (int i = 1; mouse[0] == "down" && Input.GetMouseButton(0) && i < 10; i++) // a held button moves there through the points between
+                    {
+                        Engine.SetMouse(Vector3.Lerp(from, at, i / 10f), true);
+                        RealFrame();
+                    }
+                    Engine.SetMouse(at, mouse[0] == "down");
+                    break;
+                case "pinch": // two fingers moving apart by PIXELS (negative: together) around the screen's centre
+                    float pinch = float.Parse(rest, CultureInfo.InvariantCulture) / 2f;
+                    Vector2 centre = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f), half = new Vector2(100f + pinch, 0f);
+                    Engine.SetTouches(new Touch { position = centre - half, deltaPosition = new Vector2(-pinch, 0f), phase = TouchPhase.Moved },
+                        new Touch { fingerId = 1, position = centre + half, deltaPosition = new Vector2(pinch, 0f), phase = TouchPhase.Moved });
+                    RealFrame();
+                    Engine.SetTouches();
+                    break;
+                case "key": // press and release a key by its KeyCode name
+                    KeyCode key = Enum.Parse<KeyCode>(rest);
+                    Engine.SetKey(key, true);
+                    RealFrame();
+                    Engine.SetKey(key, false);
+                    break;
                 default:
                     output.WriteLine("unknown command: " + parts[0]);
                     return true;
@@ -73,7 +101,7 @@ public static class Commands
             return true;
         }
         RealFrame();
-        List<string> after = Screen();
+        List<string> after = shown = Screen();
         foreach (string item in before.Except(after))
             output.WriteLine("- " + item);
         foreach (string item in after.Except(before))
@@ -109,6 +137,8 @@ public static class Commands
     public static void Type(string path, string text)
     {
         InputField field = Find(path).GetComponent<InputField>();
+        if (!field.interactable)
+            throw new ArgumentException(path + " does not take input now");
         field.text = text;
         field.onEndEdit.Invoke(field.text);
     }
@@ -155,13 +185,15 @@ public static class Commands
                 line.Append(toggle.isOn ? " [x]" : " [ ]");
             InputField field = item.GetComponent<InputField>();
             if (field != null)
-                line.Append(" [input \"" + field.text + "\"]");
+                line.Append((field.interactable ? " [input \"" : " [input off \"") + field.text + "\"]");
             ProgressBar bar = item.GetComponent<ProgressBar>();
             if (bar != null)
                 line.Append(" [progress " + bar.Value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             Slider slider = item.GetComponent<Slider>();
             if (slider != null)
                 line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
+            if (item.GetComponent<ParticleSystem>() != null)
+                line.Append(" [particles]");
             if (line.Length > 0)
                 lines.Add(PathOf(item) + line);
         }
@@ -192,8 +224,18 @@ public static class Commands
                 yield return child;
     }
 
+    /// <summary>The name path; a child after same-named siblings gets "#N" (N of them before it), so each can be reached.</summary>
     public static string PathOf(Transform item)
     {
-        return item.parent == null ? item.name : PathOf(item.parent) + "/" + item.name;
+        if (item.parent == null) // same-named roots (e.g. the battle's ships) likewise, in scene order
+        {
+            int twins = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name == item.name).TakeWhile(t => t != item).Count();
+            return item.name + (twins > 0 ? "#" + twins : "");
+        }
+        int same = 0;
+        for (int i = item.GetSiblingIndex() - 1; i >= 0; i--)
+            if (item.parent.GetChild(i).name == item.name)
+                same++;
+        return PathOf(item.parent) + "/" + item.name + (same > 0 ? "#" + same : "");
     }
 }

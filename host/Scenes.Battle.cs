@@ -47,7 +47,7 @@ public static partial class Scenes
         Transform panel = controls.ControlPanel;
 
         Button move = Ui.Button("MoveButton", panel);
-        move.GetComponentInChildren<Text>().text = "MOVE";
+        move.GetComponentInChildren<Text>().text = "Move";
         battle.moveBtn = move.gameObject.AddComponent<TransitionalObject>();
         moves.trigger = move;
         controls.MoveButton = move;
@@ -74,7 +74,7 @@ public static partial class Scenes
             if (data != null)
                 data.LeaveBattle();
         });
-        controls.LeaveBtn.GetComponentInChildren<Text>().text = "LEAVE";
+        controls.LeaveBtn.GetComponentInChildren<Text>().text = "Leave";
 
         controls.MapHeader = Ui.Obj("MapHeader", controls.transform).transform;
         battle.mapHeader = Ui.Text("Header", controls.MapHeader);
@@ -100,9 +100,12 @@ public static partial class Scenes
 
         battle.resultWnd = ResultWindow(canvas, battle.ShipsTypes);
 
-        Transform hint = Ui.Obj("HintWnd", canvas).transform;
-        Ui.Fill(hint.gameObject.AddComponent<HintWndMainScript>());
-        hint.Find("HintWnd").gameObject.SetActive(false);
+        // As in the hangar: the text and button inside the window, so hiding it hides them.
+        HintWndMainScript hint = Ui.Add<HintWndMainScript>("HintWnd", canvas);
+        RectTransform window = Ui.Obj("Window", hint.transform, false).AddComponent<RectTransform>();
+        Set(hint, "HintWnd", window);
+        Set(hint, "HintText", Ui.Text("Text", window));
+        Set(hint, "HintButton", Ui.Button("Next", window));
         MessageBox(canvas);
     }
 
@@ -118,11 +121,11 @@ public static partial class Scenes
     {
         BattleResultWnd window = Ui.Fill(Ui.Add<BattleResultWnd>("ResultWnd", canvas));
         window.ShipList = ships;
-        window.ToHangarBtn.GetComponentInChildren<Text>().text = "TO_HANGAR";
-        window.SpectateBtn.GetComponentInChildren<Text>().text = "SPECTATE";
+        window.ToHangarBtn.GetComponentInChildren<Text>().text = "To hangar";
+        window.SpectateBtn.GetComponentInChildren<Text>().text = "Spectate";
         window.SpectateBtn.onClick.AddListener(() => window.gameObject.SetActive(false));
         window.LootInfoPanel.gameObject.SetActive(false);
-        Ui.Text("Text", window.NoLootMsg, "NO_LOOT");
+        Ui.Text("Text", window.NoLootMsg, "No loot");
 
         PlayerShortInfoItem row = Ui.Prefab<PlayerShortInfoItem>("PlayerRow");
         GameObject avatar = Ui.Obj("AvatarNickname", row.transform);

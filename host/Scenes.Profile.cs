@@ -25,6 +25,8 @@ public static partial class Scenes
 
     static partial void AddProfile(HangarParts hangar)
     {
+        foreach (GameObject badge in new[] { hangar.Avatar.NewEventsIcon, hangar.Profile.NewAvatarsIcon, hangar.Profile.NewNicknameIcon })
+            badge.AddComponent<Text>().text = "new";
         hangar.Profile.ChangeNameWndPrefab = ProfileArea.NameWindow().transform;
         hangar.Profile.AvatarSelectWndPrefab = ProfileArea.AvatarWindow().gameObject;
         hangar.Lobby.MarketPrefab = ProfileArea.MarketWindow().transform;
@@ -114,6 +116,9 @@ public static partial class Scenes
             market.IAPScrollContent = Ui.Obj("Content", market.IAPPanel.transform).transform;
             market.ExchangeScrollContent = Ui.Obj("Content", market.ExchangePanel.transform).transform;
             Ui.Fill(market);
+            ToggleGroup tabs = market.gameObject.AddComponent<ToggleGroup>();
+            market.IAPToggle.group = tabs;
+            market.ExchangeToggle.group = tabs;
             market.IAPToggle.onValueChanged.AddListener(market.IAPPanel.SetActive);
             market.ExchangeToggle.onValueChanged.AddListener(market.ExchangePanel.SetActive);
             Switch("CloseBtn", market.transform, market.gameObject, false);

@@ -101,8 +101,10 @@ public static partial class Scenes
         for (int i = 0; i < slots.Length; ++i)
             slots[i] = ShipsLootItem("Ingredient" + i, recipe);
         ShipsSet(details, "RecipeItems", slots);
-        Button craft = Ui.Button("Craft", recipe);
-        ShipsSet(details, "CraftButton", craft);
+        // The filled CraftButton belongs in the recipe panel, shown only with a recipe.
+        Button craft = (Button)typeof(LootDetails).GetField("CraftButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(details);
+        craft.gameObject.name = "Craft";
+        craft.transform.SetParent(recipe, false);
 
         InventoryHint hint = inventory.gameObject.AddComponent<InventoryHint>();
         ShipsSet(hint, "BackBtn", typeof(InventoryController).GetField("BackButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inventory));
@@ -125,6 +127,10 @@ public static partial class Scenes
         panel.ModulesToggleGroup = panel.ModulesPanel.gameObject.AddComponent<ToggleGroup>();
         panel.ModulesToggleGroup.allowSwitchOff = true;
         panel.DeliveryProgress = ShipsProgress("DeliveryProgress", root);
+        // The boost price and times show with the boost button and the delivery bar, which hide after delivery.
+        panel.BoostPrice.transform.SetParent(panel.BoostButton.transform, false);
+        panel.DeliveryTime1.transform.SetParent(panel.DeliveryProgress.transform, false);
+        panel.DeliveryTime2.transform.SetParent(panel.BoostButton.transform, false);
         panel.InvenotryPrefab = inventory;
         panel.DiffColor = Color.green;
         panel.BoughtDiffColor = Color.white;
@@ -181,6 +187,7 @@ public static partial class Scenes
     {
         ShipShopItem item = Ui.Prefab<ShipShopItem>("ShipItem");
         item.DeliveryPanel.gameObject.SetActive(false);
+        item.CurrentMark.gameObject.AddComponent<Text>().text = "current";
         item.DeliveryProgress = ShipsProgress("DeliveryProgress", item.DeliveryPanel);
         item.UpgradePanelPrefab = upgrade;
         FalconHint falcon = item.gameObject.AddComponent<FalconHint>();

@@ -85,6 +85,7 @@ public static partial class Scenes
         Set(battle, "PlayerShip", player);
         Transform hint = Engine.MakePrefab("AbilityHint").transform;
         hint.gameObject.AddComponent<Image>();
+        Ui.Text("Text", hint, "highlighted"); // what the player sees of the highlight on the ability to use
         Set(battle, "AbilityHintPrefab", hint);
         Set(battle, "MovingTarget", MovingTarget(map));
         // The saved step of a finished training (3, its last) indexes this list, so each slot

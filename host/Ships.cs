@@ -40,6 +40,7 @@ public static partial class Scenes
     static GameObject ShipPrefab(ushort id)
     {
         GameObject root = Engine.MakePrefab(ShipNames[id]);
+        Ui.Text("model", root.transform, ShipNames[id]);
         ShipInfo.Type type = ShipTypes[id];
         int tier = id / 3;
 

@@ -115,8 +115,7 @@ public class SocialTests
         Press(Row("FriendsList", "Bravo").RemoveButton);
         Confirm(game, "DELETE_FRIEND_CONFIRMATION_MSG");
         game.Until(() => Row("FriendsList", "Bravo") == null, "Bravo removed");
-        Assert.DoesNotContain(bravo.Id, Account(game, MyId()).Friends);
-        Assert.DoesNotContain(MyId(), Account(game, bravo.Id).Friends);
+        game.Until(() => !Account(game, MyId()).Friends.Contains(bravo.Id) && !Account(game, bravo.Id).Friends.Contains(MyId()), "the friendship gone on the server");
 
         Search(game, "Bravo");
         game.Until(() => Row("Search", "Bravo") != null && Row("Search", "Bravo").AddButton.gameObject.activeSelf, "Bravo found again");
@@ -124,8 +123,7 @@ public class SocialTests
         game.Until(() => Row("Outgoing", "Bravo") != null, "the new request");
         Press(Row("Outgoing", "Bravo").RemoveButton);
         Confirm(game, "DELETE_FRIEND_CONFIRMATION_MSG");
-        game.Until(() => Row("Outgoing", "Bravo") == null, "the request cancelled");
-        Assert.DoesNotContain(MyId(), Account(game, bravo.Id).PendingIn);
+        game.Until(() => Row("Outgoing", "Bravo") == null && !Account(game, bravo.Id).PendingIn.Contains(MyId()), "the request cancelled");
     }
 
     [Fact]
@@ -309,8 +307,10 @@ public class SocialTests
                     game.Until(() => UserManager.GetInstance().GetSquadInfo().Count() == 5, "four invited and the leader");
             }
             game.Until(() => game.Shows(T("SQ_SQUAD_FULL_ERR")), "the full squad refused");
-            Assert.Equal(5, Squad(game).Members.Count);
+            // The game counts its invites before the server answers; the server's squad follows.
+            game.Until(() => Squad(game)?.Members.Count == 5, "the leader and four invited on the server");
             Assert.False(Squad(game).Members.ContainsKey(players[4].Id));
+            game.Until(() => players[0].Count<SJoinSquadRequest>() > 0, "Wing0's invite");
             Assert.Equal(1, players[0].Count<SJoinSquadRequest>());
         }
         finally

@@ -69,9 +69,10 @@ namespace GameServer
                     {
                         module.Loot[(byte)(m % 4)] = 1 + id / 2;
                     }
+                    // The tutorial's module 4 so takes loot 0 and 2, which the training battle gives.
                     if (m >= 4)
                     {
-                        module.Loot[(byte)((m + 1) % 4)] = 1;
+                        module.Loot[(byte)((m + 2) % 4)] = 1;
                     }
                     ship.Modules.Add(module);
                 }

@@ -434,6 +434,14 @@ namespace GameServer
         void Handle(Session s, CTrainingDone cmd)
         {
             Account account = FindAccount(s.AccountId);
+            if (!account.TrainingDone)
+            {
+                // The training battle's reward: the loot its result window shows (FreeFight).
+                SLoot loot = new SLoot();
+                foreach (byte id in new byte[] { 0, 2, 3 })
+                    loot.Loot[id] = account.Loot[id] = account.GetLoot(id) + 50;
+                s.Send(loot);
+            }
             account.TrainingDone = true;
             s.Send(new STrainingBattleDoneConfirmed());
         }

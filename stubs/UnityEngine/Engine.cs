@@ -872,7 +872,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (!c.Done && c.Waiting == endOfFrameMarker)
+                if (!c.Done && c.Waiting == endOfFrameMarker && (c.Owner == null || !c.Owner.destroyed))
                     Advance(c);
             }
         }
