@@ -117,40 +117,29 @@ public class ShipInfo : MonoBehaviour
 
     public float GetCurrentHealth()
     {
-        float value = Health;
-        foreach (IModule module in GetUserModules())
-        {
-            value += module.GetHealthImprovement();
-        }
-        return value;
+        return WithModules(Health, module => module.GetHealthImprovement());
     }
 
     public float GetCurrentSpeed()
     {
-        float value = Speed;
-        foreach (IModule module in GetUserModules())
-        {
-            value += module.GetSpeedImprovement();
-        }
-        return value;
+        return WithModules(Speed, module => module.GetSpeedImprovement());
     }
 
     public float GetCurrentTurn()
     {
-        float value = Turn;
-        foreach (IModule module in GetUserModules())
-        {
-            value += module.GetTurnImprovement();
-        }
-        return value;
+        return WithModules(Turn, module => module.GetTurnImprovement());
     }
 
     public float GetCurrentDamage()
     {
-        float value = Damage;
+        return WithModules(Damage, module => module.GetDamageImprovement());
+    }
+
+    private float WithModules(float value, Func<IModule, float> improvement)
+    {
         foreach (IModule module in GetUserModules())
         {
-            value += module.GetDamageImprovement();
+            value += improvement(module);
         }
         return value;
     }

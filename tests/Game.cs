@@ -99,6 +99,23 @@ public sealed class Game : IDisposable
         Engine.Frame();
     }
 
+    /// <summary>Clicks and returns what the click printed (Application.OpenURL prints the address).</summary>
+    public string ClickPrinting(string path)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Click(path);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public void Type(string path, string text)
     {
         Commands.Type(path, text);

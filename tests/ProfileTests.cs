@@ -124,19 +124,9 @@ public class ProfileTests
         game.Until(() => game.Shows(L("GOOGLE_SIGN_IN_ERROR_MESSAGE")), "the sign-in error");
         game.Click("MessageBox/Window/Ok");
 
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            game.Click("SettingsWnd(Clone)/Help/SupportBtn");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("OpenURL: mailto:" + L("EMAIL_ADDRESS") + "?subject=", output.ToString());
-        Assert.Contains("UserID%3A%20" + UserManager.GetInstance().GetId(), output.ToString());
+        string output = game.ClickPrinting("SettingsWnd(Clone)/Help/SupportBtn");
+        Assert.Contains("OpenURL: mailto:" + L("EMAIL_ADDRESS") + "?subject=", output);
+        Assert.Contains("UserID%3A%20" + UserManager.GetInstance().GetId(), output);
 
         string english = L("CS_NONE");
         game.Click("SettingsWnd(Clone)/LanguageBtn");

@@ -80,18 +80,8 @@ public class StartTests
         Assert.True(game.Shows(Game.Text("GO_TO_PLAYSTORE_BTN")));
         Assert.Empty(game.Server.State.Accounts);
 
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            game.Click("MessageBox/Window/Yes");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("OpenURL: https://play.google.com/", output.ToString());
+        string output = game.ClickPrinting("MessageBox/Window/Yes");
+        Assert.Contains("OpenURL: https://play.google.com/", output);
         game.Until(() => game.Shows(Game.Text("UNSUPPORTED_CLIENT_VERSION_HEADER")), "the prompt again");
         Assert.Equal("Loading", game.Scene());
     }

@@ -153,8 +153,8 @@ namespace GameServer
                 {
                     SendTo(id, new SShortUserInfo
                     {
-                        Id = ai.Id, Name = AINames[ai.Id % AINames.Length], Level = (byte)(1 + ai.Id % 10),
-                        Status = QueryStatusCode.Ok, AvatarID = (byte)(ai.Id % 30), Callsign = 0xFF, IsOnline = true
+                        Info = new ShortUserInfo(ai.Id, AINames[ai.Id % AINames.Length], (byte)(1 + ai.Id % 10), QueryStatusCode.Ok,
+                            (byte)(ai.Id % 30), 0, 0, 0xFF, true)
                     });
                 }
                 SendTo(id, start);

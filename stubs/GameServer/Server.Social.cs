@@ -122,20 +122,13 @@ namespace GameServer
             Account other = FindAccount(cmd.UserId);
             if (other == null)
             {
-                s.Send(new SShortUserInfo { Id = 0, Name = string.Empty, Status = QueryStatusCode.Fail, Callsign = 0xFF });
+                s.Send(new SShortUserInfo { Info = new ShortUserInfo(0, string.Empty, 0, QueryStatusCode.Fail, 0, 0, 0, 0xFF, false) });
                 return;
             }
             s.Send(new SShortUserInfo
             {
-                Id = other.Id,
-                Name = other.Name,
-                Level = other.Level,
-                Status = QueryStatusCode.Ok,
-                AvatarID = other.AvatarId,
-                Score = other.Score,
-                Position = LeaderBoardPosition(other.Id),
-                Callsign = other.CallsignId,
-                IsOnline = IsOnline(other.Id)
+                Info = new ShortUserInfo(other.Id, other.Name, other.Level, QueryStatusCode.Ok, other.AvatarId, other.Score,
+                    LeaderBoardPosition(other.Id), other.CallsignId, IsOnline(other.Id))
             });
         }
 
