@@ -1,5 +1,6 @@
 // Stand-in for the game's server: its tables (ships and modules, levels, achievements, daily bonus).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
@@ -117,61 +118,16 @@ namespace GameServer
         }
 
         //==============================
-        // Achievements: the same ids, goals and rewards as the client's GameEntryManager.
+        // Achievements: the game's own table (GameEntryManager), ids, goals and rewards.
         //==============================
 
-        public class AchievementInfo
+        public static readonly Dictionary<byte, Achievement> Achievements = MakeAchievements();
+
+        private static Dictionary<byte, Achievement> MakeAchievements()
         {
-            public byte Id;
-            public uint EndVal;
-            public int GoldReward;
-            public int ExpReward;
-
-            public AchievementInfo(byte id, uint end_val, int gold, int exp)
-            {
-                Id = id;
-                EndVal = end_val;
-                GoldReward = gold;
-                ExpReward = exp;
-            }
-        }
-
-        public static readonly Dictionary<byte, AchievementInfo> Achievements = MakeAchievements();
-
-        private static Dictionary<byte, AchievementInfo> MakeAchievements()
-        {
-            AchievementInfo[] list =
-            {
-                new AchievementInfo(0, 5, 15, 100),
-                new AchievementInfo(1, 1, 10, 50),
-                new AchievementInfo(3, 15, 10, 50),
-                new AchievementInfo(4, 1, 20, 50),
-                new AchievementInfo(5, 1, 10, 10),
-                new AchievementInfo(6, 1, 20, 25),
-                new AchievementInfo(7, 1, 50, 250),
-                new AchievementInfo(8, 5, 250, 500),
-                new AchievementInfo(11, 10, 10, 20),
-                new AchievementInfo(12, 10, 10, 10),
-                new AchievementInfo(14, 5, 5, 10),
-                new AchievementInfo(15, 5, 5, 15),
-                new AchievementInfo(16, 500, 250, 1500),
-                new AchievementInfo(17, 1000, 10, 15),
-                new AchievementInfo(19, 1, 5, 5),
-                new AchievementInfo(20, 1, 5, 50),
-                new AchievementInfo(22, 1, 5, 25),
-                new AchievementInfo(23, 1, 15, 50),
-                new AchievementInfo(25, 1, 0, 0),
-                new AchievementInfo(26, 1, 0, 0),
-                new AchievementInfo(27, 1, 0, 0),
-                new AchievementInfo(28, 1, 0, 0),
-                new AchievementInfo(29, 1, 0, 0),
-            };
-            Dictionary<byte, AchievementInfo> result = new Dictionary<byte, AchievementInfo>();
-            foreach (AchievementInfo info in list)
-            {
-                result[info.Id] = info;
-            }
-            return result;
+            GameEntryManager table = new GameEntryManager();
+            table.InitAchievements();
+            return table.AchievementsAsEnumerable().ToDictionary(pair => pair.Key, pair => pair.Value);
         }
 
         // Achievement ids the stand-in counts outside battles.

@@ -138,7 +138,7 @@ namespace GameServer
             SendLoot(s, account);
 
             UpdateRatingAchievements(account);
-            foreach (Catalogue.AchievementInfo info in Catalogue.Achievements.Values)
+            foreach (Achievement info in Catalogue.Achievements.Values)
             {
                 SendAchievement(s, account, info.Id);
             }
@@ -267,7 +267,7 @@ namespace GameServer
         /// </summary>
         public void SetAchievementProgress(Account account, byte id, uint value)
         {
-            Catalogue.AchievementInfo info;
+            Achievement info;
             if (!Catalogue.Achievements.TryGetValue(id, out info))
             {
                 return;
@@ -281,8 +281,8 @@ namespace GameServer
             if (state.Level == 0 && state.Progress >= info.EndVal)
             {
                 state.Level = 1;
-                state.GoldWaiting += info.GoldReward;
-                state.ExpWaiting += info.ExpReward;
+                state.GoldWaiting += (int)info.GoldReward;
+                state.ExpWaiting += (int)info.ExpReward;
             }
             Session s = FindSession(account.Id);
             if (s != null)
