@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Every avatar of the game. Default avatars start at ID 0 (0 is the one a new user has), Level
-/// avatars unlock with the player level, and bonus avatars 31 to 42 unlock by an achievement's
-/// progress (ids of AvatarWndItemScript.AchievementType) or by buying the store product of the
-/// same number (IAPManager.NonConsumableProducts). Sprites load from Resources/Avatars (bonus ones
-/// from Avatars/Bonus) by the resource name.
+/// Every avatar of the game. Default avatars start at ID 0 (0 is the one a new user has), and
+/// bonus avatars 31 to 42 unlock by an achievement's progress (ids of
+/// AvatarWndItemScript.AchievementType) or by buying the store product of the same number
+/// (IAPManager.NonConsumableProducts). Sprites load from Resources/Avatars (bonus ones from
+/// Avatars/Bonus) by the resource name.
 /// </summary>
 public static class AvatarResources_Constants
 {
@@ -22,10 +22,6 @@ public static class AvatarResources_Constants
         new AvatarResourceDescription(8, AvatarType.Default, null, "avatar_8", 0, 0, 0, string.Empty),
         new AvatarResourceDescription(9, AvatarType.Default, null, "avatar_9", 0, 0, 0, string.Empty),
 
-        new AvatarResourceDescription(10, AvatarType.Level, null, "avatar_10", 5, 0, 0, string.Empty),
-        new AvatarResourceDescription(11, AvatarType.Level, null, "avatar_11", 10, 0, 0, string.Empty),
-        new AvatarResourceDescription(12, AvatarType.Level, null, "avatar_12", 15, 0, 0, string.Empty),
-        new AvatarResourceDescription(13, AvatarType.Level, null, "avatar_13", 20, 0, 0, string.Empty),
 
         // Bonus avatars: achievement id (AvatarWndItemScript.AchievementType) and the progress
         // needed, or the store product.

@@ -106,7 +106,6 @@ public class NameWnd : MonoBehaviour
 		if(NewName.Length == 0)
 		{
 			UserManager.GetInstance().ShowMessage(string.Empty, LocalizationManager.GetInstance().GetText("CHANGE_NAME_STATUS_EMPTY"), false, false, true, string.Empty, string.Empty, string.Empty, null, null, null, "Hangar", true);
-			NicknameInput.text = OldName;
 			return;
 		}
 		// Longer input is silently cut to its first 20 characters instead of being rejected.

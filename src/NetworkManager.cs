@@ -57,21 +57,6 @@ public class NetworkManager
         }
     }
 
-    /// <summary>
-    /// Makes a fresh instance, stopping the previous one (Core calls this at start).
-    /// </summary>
-    public static void Init()
-    {
-        lock (InstanceLock)
-        {
-            if (Instance != null)
-            {
-                Instance.Close();
-            }
-            Instance = new NetworkManager();
-        }
-    }
-
     public static void ParseAddress(string setting, out string host, out int port)
     {
         host = "127.0.0.1";
@@ -95,11 +80,6 @@ public class NetworkManager
         {
             port = parsed;
         }
-    }
-
-    public bool IsConnected()
-    {
-        return IsEncrypted && !IsStopped;
     }
 
     public void InitSecureConnection()

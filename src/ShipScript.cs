@@ -211,11 +211,6 @@ public class ShipScript : ShipActorScript
         return (byte)(IsThisPlayerControlled() ? 1 : 0);
     }
 
-    public Transform GetMovingPoint()
-    {
-        return movingPoint;
-    }
-
     /// <summary>
     /// This ship's move for CPlayerMove: its moving point and the ability it uses.
     /// </summary>

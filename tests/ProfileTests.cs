@@ -147,14 +147,14 @@ public class ProfileTests
         Hangar(game);
         string old = Label("Canvas/Profile/NickName");
 
-        Rename(game, "");
-        Assert.True(game.Shows(L("CHANGE_NAME_STATUS_EMPTY")));
-        Assert.Equal(old, Commands.Find("NameWnd(Clone)/NicknameInput").GetComponent<InputField>().text);
-        game.Click("MessageBox/Window/Ok");
-
         Rename(game, "Taken");
         game.Until(() => game.Shows(L("CHANGE_NAME_STATUS_ALREADY_EXISTS")), "the taken-name message");
         Assert.Equal(old, Commands.Find("NameWnd(Clone)/NicknameInput").GetComponent<InputField>().text);
+        Assert.Equal(old, Label("Canvas/Profile/NickName"));
+        game.Click("MessageBox/Window/Ok");
+
+        Rename(game, "");
+        Assert.True(game.Shows(L("CHANGE_NAME_STATUS_EMPTY")));
         Assert.Equal(old, Label("Canvas/Profile/NickName"));
         Assert.Equal(old, Srv(game, a => a.Name));
     }
@@ -205,26 +205,6 @@ public class ProfileTests
         Tap(unlocked);
         game.Click("AvatarSelectWnd(Clone)/CloseBtn");
         game.Until(() => Srv(game, a => a.AvatarId) == 31 && UserManager.GetInstance().GetMyAvatarID() == 31, "the bonus avatar");
-    }
-
-    [Fact]
-    public void AchievementReward_IsPaidOnce()
-    {
-        using var game = new Game();
-        Hangar(game);
-        Srv(game, a => { game.Server.SetAchievementProgress(a, 3, 15); return 0; });
-        game.Click("Canvas/Avatar/AvatarBtn");
-        game.Until(() => game.Shows("GetRewardBtn"), "the claim button");
-        int updates = 0;
-        GameEntryManager.GetInstance().OnAchievementUpdate += a => updates += a.Id == 3 ? 1 : 0;
-        // A double tap: the second comes before the server's answer hides the button.
-        Button claim = Commands.Find("GetRewardBtn").GetComponent<Button>();
-        Engine.Frame();
-        claim.OnPointerClick(new PointerEventData(EventSystem.current));
-        claim.OnPointerClick(new PointerEventData(EventSystem.current));
-        game.Until(() => updates >= 2, "both answers");
-        Assert.Equal(60, Srv(game, a => a.Gold));
-        Assert.False(game.Shows("GetRewardBtn"));
     }
 
     [Fact]

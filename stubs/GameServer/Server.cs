@@ -172,11 +172,6 @@ namespace GameServer
             }
         }
 
-        public bool HasHandler(System.Type command_type)
-        {
-            return Handlers.ContainsKey(command_type);
-        }
-
         private static bool IsLoginCommand(object command)
         {
             return command is CRegister || command is CLogin || command is CLoginWithGoogle;
@@ -306,10 +301,7 @@ namespace GameServer
 
         public static void Log(string text)
         {
-            if (Environment.GetEnvironmentVariable("GAME_SERVER_QUIET") == null)
-            {
-                Console.WriteLine("[server] " + text);
-            }
+            Console.WriteLine("[server] " + text);
         }
 
         //==============================
