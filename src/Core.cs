@@ -46,16 +46,6 @@ public class Core : MonoBehaviour
     {
         Debug.Log("Core.ResetGame resetAudio: " + resetAudio);
 
-        // The user manager goes first, so closing the connection reaches no live session.
-        if (UserManager.GetInstance() != null)
-        {
-            UserManager.GetInstance().Stop();
-        }
-        if (NetworkManager.GetInstance() != null)
-        {
-            NetworkManager.GetInstance().Stop();
-        }
-
         if (resetAudio)
         {
             foreach (BackgroundAudio music in FindObjectsOfType<BackgroundAudio>())
@@ -66,6 +56,22 @@ public class Core : MonoBehaviour
 
         // A slowed-down tutorial move must not carry over.
         Time.timeScale = 1f;
+        // The session stops once the old scene is gone, so its objects' OnDestroy still find it.
+        SceneManager.sceneUnloaded += StopSession;
         SceneManager.LoadScene(LoadingSceneName, LoadSceneMode.Single);
+    }
+
+    static void StopSession(Scene scene)
+    {
+        SceneManager.sceneUnloaded -= StopSession;
+        // The user manager goes first, so closing the connection reaches no live session.
+        if (UserManager.GetInstance() != null)
+        {
+            UserManager.GetInstance().Stop();
+        }
+        if (NetworkManager.GetInstance() != null)
+        {
+            NetworkManager.GetInstance().Stop();
+        }
     }
 }

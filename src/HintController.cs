@@ -80,6 +80,7 @@ public class HintController : MonoBehaviour
             UpdateInteractable(bottomPanelControls, true);
             SquadPanel.gameObject.SetActive(true);
             BonusWnd.gameObject.SetActive(true);
+            HintWnd.HideHint();
             
             return;
         }

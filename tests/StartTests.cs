@@ -172,7 +172,7 @@ public class StartTests
         using var game = new Game();
         game.ToHangar();
         game.Until(() => game.Shows("Info/UserIDText \"User ID: " + User.GetId() + "\""), "the user id");
-        Assert.True(game.Shows("Info/VersionText \"###\""));
+        Assert.True(game.Shows("Info/VersionText \"" + AndroidNativeFunctions.VersionName + " bundle " + AndroidNativeFunctions.VersionCode + "\""));
     }
 
     [Fact]

@@ -35,6 +35,7 @@ namespace GameServer
         public uint Flights = 0;
         public uint Kills = 0;
         public uint Deaths = 0;
+        public uint WinsInARow = 0;
 
         public bool TrainingDone = false;
 

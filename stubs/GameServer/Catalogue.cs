@@ -141,6 +141,21 @@ namespace GameServer
         public const byte AchievementTop10 = 28;
         public const byte AchievementPurchase = 29;
 
+        // Achievement ids the stand-in counts after each battle. Crits (12) and rear kills (7) are
+        // rolled by the clients, which report neither their dealer nor the side hit.
+        public const byte AchievementMostKills = 0;
+        public const byte AchievementWins = 1;
+        public const byte AchievementFlights = 3;
+        public const byte AchievementSquadWins = 4;
+        public const byte AchievementWinsWithoutDamage = 6;
+        public const byte AchievementWinsInARow = 8;
+        public const byte AchievementFirstHits = 11;
+        public const byte AchievementKills = 16;
+        public const byte AchievementDamage = 17;
+        public const byte AchievementHeavyFighterWins = 20;
+        public const byte AchievementWinsWithLowHealth = 22;
+        public const byte AchievementSquadLeader = 23;
+
         //==============================
         // Daily bonus: a week of rewards; a claim more than a day after the bonus came starts over.
         //==============================

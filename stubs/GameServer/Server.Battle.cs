@@ -19,7 +19,9 @@ namespace GameServer
             public float MaxHealth;
             public float Health;
             public float Damage;
+            public float DamageTaken;
             public byte Kills;
+            public bool FirstHit;
             public bool Ready;
             public bool MoveIn;
             public bool DamageIn;
@@ -154,7 +156,7 @@ namespace GameServer
                     SendTo(id, new SShortUserInfo
                     {
                         Info = new ShortUserInfo(ai.Id, AINames[ai.Id % AINames.Length], (byte)(1 + ai.Id % 10), QueryStatusCode.Ok,
-                            (byte)(ai.Id % 30), 0, 0, 0xFF, true)
+                            (byte)(ai.Id % 10), 0, 0, 0xFF, true)
                     });
                 }
                 SendTo(id, start);
@@ -257,8 +259,10 @@ namespace GameServer
                     continue;
                 }
                 target.Health -= damage.Value;
+                target.DamageTaken += damage.Value;
                 if (owner.TeamId != target.TeamId)
                 {
+                    owner.FirstHit |= !battle.Players.Any(p => p.FirstHit);
                     owner.Damage += damage.Value;
                     if (target.Health <= 0f)
                         owner.Kills++;
@@ -323,6 +327,7 @@ namespace GameServer
                 account.Deaths++;
             foreach (LootCount loot in result.loot)
                 account.Loot[loot.id] = account.GetLoot(loot.id) + loot.value;
+            GiveBattleAchievements(account, player, alive);
             AddExperience(account, (uint)result.exp);
             Save();
             Session s = FindSession(player.Id);
@@ -331,6 +336,32 @@ namespace GameServer
             SendLoot(s, account);
             s.Send(new SUserRating { Score = account.Score, Position = LeaderBoardPosition(account.Id) });
             s.Send(new SBattleResult { Result = result });
+        }
+
+        void GiveBattleAchievements(Account account, BattlePlayer player, bool won)
+        {
+            Squad squad = Squads.Find(q => q.Members.TryGetValue(player.Id, out SquadMemberStatus status) && status == SquadMemberStatus.InSquadBattle);
+            account.WinsInARow = won ? account.WinsInARow + 1 : 0;
+            AddAchievementProgress(account, Catalogue.AchievementFlights, 1);
+            AddAchievementProgress(account, Catalogue.AchievementKills, player.Kills);
+            AddAchievementProgress(account, Catalogue.AchievementDamage, (uint)player.Damage);
+            SetAchievementProgress(account, Catalogue.AchievementMostKills, player.Kills);
+            SetAchievementProgress(account, Catalogue.AchievementWinsInARow, account.WinsInARow);
+            if (player.FirstHit)
+                AddAchievementProgress(account, Catalogue.AchievementFirstHits, 1);
+            if (squad != null && squad.LeaderId == player.Id)
+                AddAchievementProgress(account, Catalogue.AchievementSquadLeader, 1);
+            if (!won)
+                return;
+            AddAchievementProgress(account, Catalogue.AchievementWins, 1);
+            if (squad != null)
+                AddAchievementProgress(account, Catalogue.AchievementSquadWins, 1);
+            if (player.DamageTaken <= 0f)
+                AddAchievementProgress(account, Catalogue.AchievementWinsWithoutDamage, 1);
+            if ((ShipInfo.Type)(player.ShipId % 3) == ShipInfo.Type.HeavyFighter)
+                AddAchievementProgress(account, Catalogue.AchievementHeavyFighterWins, 1);
+            if (player.Health <= 0.1f * player.MaxHealth)
+                AddAchievementProgress(account, Catalogue.AchievementWinsWithLowHealth, 1);
         }
 
         void EndBattle(BattleRoom battle)

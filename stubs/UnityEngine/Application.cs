@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the desktop player, data folder from GAME_DATA_DIR.
+// Stand-in for UnityEngine.Application: the Android player, data folder from GAME_DATA_DIR.
 using System;
 using System.IO;
 
@@ -38,12 +38,12 @@ namespace UnityEngine
 
         public static RuntimePlatform platform
         {
-            get { return RuntimePlatform.LinuxPlayer; }
+            get { return RuntimePlatform.Android; }
         }
 
         public static bool isMobilePlatform
         {
-            get { return false; }
+            get { return true; }
         }
 
         public static bool isEditor

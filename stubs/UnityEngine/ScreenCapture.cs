@@ -14,11 +14,10 @@ namespace UnityEngine
             return (byte[])png.Clone();
         }
 
-        // A relative path is taken from the working directory, as on the desktop players
-        // (Application.platform is a desktop one here; mobile players use the persistent data folder).
+        // A relative path is taken from the persistent data folder, as on the Android player.
         public static void CaptureScreenshot(string filename)
         {
-            string path = Path.GetFullPath(filename);
+            string path = Path.Combine(Application.persistentDataPath, filename);
             string dir = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(dir))
                 Directory.CreateDirectory(dir);
