@@ -145,8 +145,8 @@ public static class Commands
 
     public static void Toggle(string path)
     {
-        Toggle toggle = Find(path).GetComponent<Toggle>();
-        toggle.isOn = !toggle.isOn;
+        // As a click on it: a toggle that is not interactable stays as it is.
+        Click(path);
     }
 
     public static void Slide(string path, float value)

@@ -131,6 +131,10 @@ public static partial class Scenes
         panel.BoostPrice.transform.SetParent(panel.BoostButton.transform, false);
         panel.DeliveryTime1.transform.SetParent(panel.DeliveryProgress.transform, false);
         panel.DeliveryTime2.transform.SetParent(panel.BoostButton.transform, false);
+        // The price, module name and ability name hide with the objects the script hides.
+        panel.Price.transform.SetParent((Transform)typeof(UpgradeShipPanel).GetField("CreditPrice", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel), false);
+        panel.ModuleName.transform.SetParent(panel.ModuleDescriptionPanel, false);
+        panel.AbilityName.transform.SetParent(panel.AbilityPanel, false);
         panel.InvenotryPrefab = inventory;
         panel.DiffColor = Color.green;
         panel.BoughtDiffColor = Color.white;

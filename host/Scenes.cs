@@ -52,6 +52,8 @@ public static partial class Scenes
     {
         MessageBox box = Ui.Add<MessageBox>("MessageBox", canvas);
         box.MsgBoxWindow = Ui.Obj("Window", box.transform, false).transform;
+        // The dimmed background behind the box: a click outside the box.
+        Ui.Add<Button>("Background", box.MsgBoxWindow).onClick.AddListener(box.CloseMessageBox);
         box.Header = Ui.Text("Header", box.MsgBoxWindow);
         box.HeaderSeparator = Ui.Add<Image>("Separator", box.MsgBoxWindow);
         box.Message = Ui.Text("Message", box.MsgBoxWindow);
@@ -127,6 +129,8 @@ public static partial class Scenes
 
         NewLevelWnd level = Ui.Add<NewLevelWnd>("NewLevel", canvas);
         Ui.Fill(level);
+        foreach (Component part in new Component[] { level.LevelVal, level.MoneyReward, level.GoldReward, level.GoldText })
+            part.transform.SetParent(level.Panel, false);
         Ui.Button("Close", level.Panel, () => level.Panel.gameObject.SetActive(false));
 
         AddSocial(hangar);

@@ -49,6 +49,10 @@ public class CallsignItem : MonoBehaviour
     {
         IsAvailable = GameEntryManager.GetInstance().IsCallsignAvailable(CallsignId);
         SelectButton.interactable = IsAvailable;
+        if (IsAvailable)
+        {
+            UserManager.GetInstance().AddShownNickname(CallsignId);
+        }
         if (LockedMark)
         {
             LockedMark.SetActive(!IsAvailable);

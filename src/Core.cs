@@ -13,6 +13,15 @@ public class Core : MonoBehaviour
 
     void Awake()
     {
+        // A reset's session stops here, once the old scenes are gone, so their objects' OnDestroy
+        // still find it. The user manager goes first, so closing the connection reaches no live
+        // session.
+        if (UserManager.GetInstance() != null)
+        {
+            UserManager.GetInstance().Stop();
+            NetworkManager.GetInstance().Stop();
+        }
+
         // Kept across scenes and resets; made only if absent.
         if (Dispatcher.instance == null)
         {
@@ -38,8 +47,8 @@ public class Core : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops the session and starts over from the Loading scene: the user manager and the
-    /// connection stop, and the next Core sets everything up again. resetAudio also silences the
+    /// Drops the session and starts over from the Loading scene: the next Core stops the user
+    /// manager and the connection, and sets everything up again. resetAudio also silences the
     /// music now, instead of letting it run on until the scene goes.
     /// </summary>
     public static void ResetGame(bool resetAudio)
@@ -56,22 +65,6 @@ public class Core : MonoBehaviour
 
         // A slowed-down tutorial move must not carry over.
         Time.timeScale = 1f;
-        // The session stops once the old scene is gone, so its objects' OnDestroy still find it.
-        SceneManager.sceneUnloaded += StopSession;
         SceneManager.LoadScene(LoadingSceneName, LoadSceneMode.Single);
-    }
-
-    static void StopSession(Scene scene)
-    {
-        SceneManager.sceneUnloaded -= StopSession;
-        // The user manager goes first, so closing the connection reaches no live session.
-        if (UserManager.GetInstance() != null)
-        {
-            UserManager.GetInstance().Stop();
-        }
-        if (NetworkManager.GetInstance() != null)
-        {
-            NetworkManager.GetInstance().Stop();
-        }
     }
 }

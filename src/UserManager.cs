@@ -86,6 +86,10 @@ public class UserManager
 
     public void BattleRatePoints(int points)
     {
+        if (battlesAfterRate == -1)
+        {
+            return;
+        }
         battlesAfterRate += points;
         if (battlesAfterRate < 0) battlesAfterRate = 0;
         SaveUserData();

@@ -21,7 +21,7 @@ public class BattleTests
     }
 
     /// <summary>Joins from the hangar and waits for the battle in progress with every ship on the map.</summary>
-    static void Join(Game game)
+    internal static void Join(Game game)
     {
         Hangar(game);
         game.Click("Canvas/Join");

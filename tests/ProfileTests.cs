@@ -50,15 +50,21 @@ public class ProfileTests
     {
         using var game = new Game();
         Hangar(game);
-        Srv(game, a => { game.Server.SetAchievementProgress(a, 3, 15); return 0; });
-        game.Until(() => Commands.Find("Canvas/Avatar/NewEventsIcon").activeInHierarchy, "the badge");
+        Srv(game, a => { game.Server.SetAchievementProgress(a, 3, 14); return 0; });
+        // The 15th battle, left at once, brings "Fly battles" to its goal.
+        BattleTests.Join(game);
+        game.Click("Canvas/Controls/ControlPanel/LeaveBtn");
+        game.Until(() => game.Shows("ResultWnd/ToHangarBtn"), "the result window");
+        game.Click("Canvas/ResultWnd/ToHangarBtn");
+        game.Until(() => Engine.Find("Canvas/Avatar/NewEventsIcon") != null && Engine.Find("Canvas/Avatar/NewEventsIcon").activeInHierarchy, "the badge");
 
         game.Click("Canvas/Avatar/AvatarBtn");
         game.Until(() => game.Shows("\"15/15\"") && game.Shows(string.Format(L("ACHIVMENTS_COUNTER_TEXT"), 1)), "the achievement with its reward");
+        uint exp = Srv(game, a => a.Exp);
         game.Click("GetRewardBtn");
         game.Until(() => game.Shows("\"" + L("ACHIVMENTS_TEXT") + "\"") && !game.Shows("GetRewardBtn"), "the reward taken");
         Assert.Equal(60, Srv(game, a => a.Gold));
-        Assert.Equal(50u, Srv(game, a => a.Exp));
+        Assert.Equal(exp + 50, Srv(game, a => a.Exp));
     }
 
     [Fact]

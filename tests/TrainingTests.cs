@@ -247,7 +247,12 @@ public class TrainingTests
         Assert.NotNull(GameObject.FindWithTag("Player"));
         ResultHints(game);
         lock (game.Server.Sync)
-            Assert.True(game.Server.State.Accounts.Values.Single().TrainingDone);
+        {
+            GameServer.Account account = game.Server.State.Accounts.Values.Single();
+            Assert.True(account.TrainingDone);
+            Assert.Equal(GameServer.Catalogue.StartCredits + 200, account.Credits);
+            Assert.Equal(50u, account.Exp);
+        }
     }
 
     [Fact]

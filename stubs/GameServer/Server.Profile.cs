@@ -436,11 +436,15 @@ namespace GameServer
             Account account = FindAccount(s.AccountId);
             if (!account.TrainingDone)
             {
-                // The training battle's reward: the loot its result window shows (FreeFight).
+                // The training battle's reward: what its result window shows (FreeFight).
                 SLoot loot = new SLoot();
                 foreach (byte id in new byte[] { 0, 2, 3 })
                     loot.Loot[id] = account.Loot[id] = account.GetLoot(id) + 50;
                 s.Send(loot);
+                account.Credits += 200;
+                account.Score += 10;
+                AddExperience(account, 50);
+                s.Send(new SUserRating { Score = account.Score, Position = LeaderBoardPosition(account.Id) });
             }
             account.TrainingDone = true;
             s.Send(new STrainingBattleDoneConfirmed());
