@@ -103,6 +103,10 @@ public class BattleTests
         game.Until(() => Engine.Find("Canvas/NewLevel").GetComponent<NewLevelWnd>().Panel.gameObject.activeInHierarchy, "the level-up window");
         Assert.True(game.Has("Canvas/RateUs/RatePanel"));
         Assert.True(Engine.Find("Canvas/Join").GetComponent<Button>().interactable);
+        // Once rated, no number of kills brings the prompt back.
+        game.Click("Canvas/RateUs/RatePanel/RateBtn");
+        UserManager.GetInstance().BattleRatePoints(30);
+        Assert.False(UserManager.GetInstance().Need2ShowRate());
     }
 
     [Fact]

@@ -250,6 +250,7 @@ public class ShipsTests
         game.Click("HintWnd/Window/Next");
         game.Until(() => Commands.Find("Canvas/ShipsButton").GetComponent<Button>().interactable, "the unlocked controls");
         Assert.True(Commands.Find("Canvas/Join").GetComponent<Button>().interactable);
+        Assert.False(Engine.Find("Canvas/HintWnd/Window").activeSelf);
         Assert.Equal(2, UserManager.GetInstance().GetHangarCurrentHint());
 
         game.Start();
