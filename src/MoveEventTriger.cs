@@ -78,11 +78,16 @@ public class MoveEventTriger : MonoBehaviour
         {
             battle.OnMoveStartEvent -= StartMove;
             UserManager.GetInstance().OnBattleStateChange -= OnBattleStateChange;
-            // The battle scene is gone, and its battle with it.
-            if (UserManager.GetInstance() != null && UserManager.GetInstance().GetBattleData() == battle)
+            // The battle goes with its scene, once the whole scene is gone: the other scripts'
+            // OnDestroy still ask IsOnlineBattle to unsubscribe.
+            Battle ended = battle;
+            Dispatcher.instance?.InvokeOnMainThread(delegate ()
             {
-                UserManager.GetInstance().ClearBattleData();
-            }
+                if (UserManager.GetInstance() != null && UserManager.GetInstance().GetBattleData() == ended)
+                {
+                    UserManager.GetInstance().ClearBattleData();
+                }
+            });
         }
     }
 
