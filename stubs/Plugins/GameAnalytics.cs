@@ -14,9 +14,7 @@ namespace GameAnalyticsSDK
         Undefined,
         Debug,
         Info,
-        Warning,
-        Error,
-        Critical
+        Warning
     }
 
     public static class GameAnalytics

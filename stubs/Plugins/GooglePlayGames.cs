@@ -5,36 +5,21 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool IsRequestingAuthCode { get; private set; }
-        public bool IsForcingRefresh { get; private set; }
-        public bool IsRequestingIdToken { get; private set; }
-
         public class Builder
         {
-            private bool requestAuthCode;
-            private bool forceRefresh;
-            private bool requestIdToken;
-
             public Builder RequestServerAuthCode(bool forceRefresh)
             {
-                requestAuthCode = true;
-                this.forceRefresh = forceRefresh;
                 return this;
             }
 
             public Builder RequestIdToken()
             {
-                requestIdToken = true;
                 return this;
             }
 
             public PlayGamesClientConfiguration Build()
             {
-                PlayGamesClientConfiguration config = new PlayGamesClientConfiguration();
-                config.IsRequestingAuthCode = requestAuthCode;
-                config.IsForcingRefresh = forceRefresh;
-                config.IsRequestingIdToken = requestIdToken;
-                return config;
+                return new PlayGamesClientConfiguration();
             }
         }
     }
@@ -53,7 +38,6 @@ namespace GooglePlayGames
         private const string NotSignedInReason = "Sign-in is not available on this platform";
 
         private static PlayGamesPlatform instance;
-        private static PlayGamesClientConfiguration configuration;
 
         public static bool DebugLogEnabled { get; set; }
 
@@ -69,7 +53,6 @@ namespace GooglePlayGames
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            PlayGamesPlatform.configuration = configuration;
         }
 
         public static PlayGamesPlatform Activate()

@@ -7,8 +7,7 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
@@ -31,9 +30,7 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        PurchasingUnavailable
     }
 
     public class ProductDefinition
@@ -53,16 +50,12 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
         public string isoCurrencyCode { get; private set; }
         public decimal localizedPrice { get; private set; }
 
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string currencyCode, decimal localizedPrice)
         {
             localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
             isoCurrencyCode = currencyCode;
             this.localizedPrice = localizedPrice;
         }
@@ -91,11 +84,6 @@ namespace UnityEngine.Purchasing
     public class ProductCollection
     {
         private readonly List<Product> products = new List<Product>();
-
-        public Product[] all
-        {
-            get { return products.ToArray(); }
-        }
 
         internal void Add(Product product)
         {
@@ -136,7 +124,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -216,7 +203,7 @@ namespace UnityEngine.Purchasing
                 if (!PriceTable.TryGetValue(definition.id, out price))
                     price = DefaultPrice;
                 string price_string = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
-                ProductMetadata metadata = new ProductMetadata(price_string, definition.id, definition.id, "USD", price);
+                ProductMetadata metadata = new ProductMetadata(price_string, "USD", price);
                 Product product = new Product(definition, metadata);
                 product.availableToPurchase = true;
                 controller.products.Add(product);
@@ -283,17 +270,6 @@ namespace UnityEngine.Purchasing
         public ProductCollection products
         {
             get { return productCollection; }
-        }
-
-        public void InitiatePurchase(string productId)
-        {
-            Product product = productCollection.WithID(productId);
-            if (product == null)
-            {
-                listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
-            InitiatePurchase(product);
         }
 
         public void InitiatePurchase(Product product)

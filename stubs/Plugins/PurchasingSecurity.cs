@@ -23,24 +23,20 @@ namespace UnityEngine.Purchasing.Security
 
     public enum GooglePurchaseState
     {
-        Purchased,
-        Cancelled,
-        Refunded
+        Purchased
     }
 
     public class GooglePlayReceipt : IPurchaseReceipt
     {
         public string productID { get; private set; }
         public string transactionID { get; private set; }
-        public string packageName { get; private set; }
         public DateTime purchaseDate { get; private set; }
         public GooglePurchaseState purchaseState { get; private set; }
 
-        public GooglePlayReceipt(string productID, string transactionID, string packageName, DateTime purchaseDate, GooglePurchaseState purchaseState)
+        public GooglePlayReceipt(string productID, string transactionID, DateTime purchaseDate, GooglePurchaseState purchaseState)
         {
             this.productID = productID;
             this.transactionID = transactionID;
-            this.packageName = packageName;
             this.purchaseDate = purchaseDate;
             this.purchaseState = purchaseState;
         }
@@ -66,11 +62,8 @@ namespace UnityEngine.Purchasing.Security
 
     public class CrossPlatformValidator
     {
-        private readonly string appBundleId;
-
         public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId)
         {
-            this.appBundleId = appBundleId;
         }
 
         /// <summary>
@@ -86,7 +79,7 @@ namespace UnityEngine.Purchasing.Security
 
             return new IPurchaseReceipt[]
             {
-                new GooglePlayReceipt(product_id, transaction_id, appBundleId, DateTime.UtcNow, GooglePurchaseState.Purchased)
+                new GooglePlayReceipt(product_id, transaction_id, DateTime.UtcNow, GooglePurchaseState.Purchased)
             };
         }
     }
