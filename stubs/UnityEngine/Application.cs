@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static string persistentDataPath
         {
@@ -21,86 +20,26 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory; }
-        }
-
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath(); }
-        }
-
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.LinuxPlayer; }
         }
 
-        public static bool isMobilePlatform
-        {
-            get { return false; }
-        }
-
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
-        public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.game.client";
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "Company";
-        public static string unityVersion { get { return "2019.4"; } }
-
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url)
         {
             Console.Out.WriteLine("OpenURL: " + url);
             Console.Out.Flush();
         }
-
-        public static void Quit()
-        {
-            Engine.RequestQuit();
-        }
-
-        public static void Quit(int exitCode)
-        {
-            Engine.RequestQuit();
-        }
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable,
-        ReachableViaCarrierDataNetwork,
-        ReachableViaLocalAreaNetwork
     }
 
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17
+        LinuxPlayer = 13
     }
 
     public enum SystemLanguage
@@ -160,16 +99,6 @@ namespace UnityEngine
         public static string operatingSystem
         {
             get { return Environment.OSVersion.ToString(); }
-        }
-
-        public static string deviceUniqueIdentifier
-        {
-            get { return Environment.MachineName; }
-        }
-
-        public static string deviceName
-        {
-            get { return Environment.MachineName; }
         }
     }
 }

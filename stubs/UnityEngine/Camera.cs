@@ -1,19 +1,11 @@
 // Stand-in for UnityEngine.Camera: an orthographic camera the size of the Screen; nothing is drawn.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
         // The first enabled camera tagged MainCamera on an active object.
         public static Camera main
@@ -28,35 +20,6 @@ namespace UnityEngine
                 }
                 return null;
             }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Object o in Engine.FindObjects(typeof(Camera), false))
-                {
-                    if (((Camera)o).enabled)
-                        list.Add((Camera)o);
-                }
-                return list.ToArray();
-            }
-        }
-
-        public float aspect
-        {
-            get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; }
-        }
-
-        public int pixelWidth
-        {
-            get { return Screen.width; }
-        }
-
-        public int pixelHeight
-        {
-            get { return Screen.height; }
         }
 
         private float UnitsPerPixel()
@@ -92,32 +55,9 @@ namespace UnityEngine
             return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-        }
-
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             return ScreenToViewportPoint(WorldToScreenPoint(position));
         }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            return ScreenToWorldPoint(ViewportToScreenPoint(position));
-        }
-
-        public void Render()
-        {
-        }
-    }
-
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
     }
 }

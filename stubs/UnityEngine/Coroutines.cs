@@ -12,8 +12,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Root;
-        internal string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Waiting;
         internal double ResumeTime;
@@ -35,36 +33,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float waitUntil = -1f;
-
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (waitUntil < 0f)
-                    waitUntil = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < waitUntil)
-                    return true;
-                waitUntil = -1f;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -122,7 +91,6 @@ namespace UnityEngine
         internal bool done;
         internal float progressValue;
         private bool allowActivation = true;
-        private Action<AsyncOperation> completedHandlers;
 
         public bool isDone
         {
@@ -134,32 +102,16 @@ namespace UnityEngine
             get { return done ? 1f : progressValue; }
         }
 
-        public int priority { get; set; }
-
         public bool allowSceneActivation
         {
             get { return allowActivation; }
             set { allowActivation = value; }
         }
 
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (done)
-                    value(this);
-                else
-                    completedHandlers += value;
-            }
-            remove { completedHandlers -= value; }
-        }
-
         internal void Complete()
         {
             done = true;
             progressValue = 1f;
-            if (completedHandlers != null)
-                completedHandlers(this);
         }
     }
 }

@@ -6,14 +6,14 @@
 //                                                    scene loads (objects made meanwhile go into it).
 //   Engine.Reset()                      destroys every object (DontDestroyOnLoad ones and prefabs too;
 //                                       live ones get OnDisable/OnDestroy), clears pending loads,
-//                                       coroutines, invokes and destroys, sets game time and frame
+//                                       coroutines and destroys, sets game time and frame
 //                                       count to 0, time scale to 1, targetFrameRate to -1, clears input,
 //                                       and reloads PlayerPrefs from the current GAME_DATA_DIR.
 //                                       Registered scenes are kept.
 //   Engine.Frame()                      runs one frame: pending scene loads/unloads, Start,
-//                                       OnMouseDown (3D collider under the mouse), Update, coroutines, Invoke,
+//                                       OnMouseDown (3D collider under the mouse), Update, coroutines,
 //                                       LateUpdate, OnPostRender (main camera),
-//                                       WaitForEndOfFrame, destroys due, input Down/Up cleared, time
+//                                       WaitForEndOfFrame, destroys due, input Down cleared, time
 //                                       advanced by Time.deltaTime.
 //   Engine.RunSeconds(float seconds)    frames for that much game time (unscaled frame steps).
 //   Engine.RunUntil(Func<bool> condition, float realSecondsMax = 20)
@@ -31,12 +31,10 @@
 //                                       objects, inactive ones included; null if none.
 //   Engine.SetMouse(Vector3 position, bool leftDown), Engine.SetKey(KeyCode key, bool down),
 //   Engine.SetTouches(params Touch[] touches)
-//                                       input as the next frames see it; GetMouseButtonDown/Up and
-//                                       GetKeyDown/Up last for one frame.
-//   Engine.SetScreen(int width, int height)   the screen size (default 1280x720).
+//                                       input as the next frames see it; GetMouseButtonDown lasts
+//                                       for one frame.
 //   Engine.ResourcesPath                the folder Resources.Load reads (default: the Resources folder
 //                                       beside the running program, AppContext.BaseDirectory).
-//   Engine.QuitRequested                true once Application.Quit was called.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,35 +62,22 @@ namespace UnityEngine
             public double Time;
         }
 
-        private class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string MethodName;
-            public double Time;
-            public float Repeat;
-            public bool Cancelled;
-        }
-
         private static readonly Dictionary<string, Action> registeredScenes = new Dictionary<string, Action>();
-        private static readonly List<string> sceneOrder = new List<string>();
         private static readonly List<GameObject> allObjects = new List<GameObject>();
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
         private static readonly List<SceneData> scenes = new List<SceneData>();
         private static readonly List<PendingSceneOp> pendingOps = new List<PendingSceneOp>();
         private static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
         private static readonly Stack<SceneData> buildStack = new Stack<SceneData>();
         private static SceneData activeScene;
         private static SceneData prefabScene = new SceneData { name = "Prefabs", isPrefabs = true };
         private static SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
         private static double gameTime;
-        private static double unscaledTime;
         private static readonly object endOfFrameMarker = new object();
         internal static bool creatingInLimbo;
         private static bool inFrame;
-        internal static float levelLoadTime;
         private static string resourcesPath;
 
         public static string ResourcesPath
@@ -101,14 +86,10 @@ namespace UnityEngine
             set { resourcesPath = value; }
         }
 
-        public static bool QuitRequested { get; private set; }
-
         // ---------------------------------------------------------------- host API
 
         public static void RegisterScene(string name, Action build)
         {
-            if (!registeredScenes.ContainsKey(name))
-                sceneOrder.Add(name);
             registeredScenes[name] = build;
         }
 
@@ -124,22 +105,17 @@ namespace UnityEngine
             allObjects.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            invokes.Clear();
             scenes.Clear();
             buildStack.Clear();
             activeScene = null;
             prefabScene = new SceneData { name = "Prefabs", isPrefabs = true };
             dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
             gameTime = 0;
-            unscaledTime = 0;
             Time.gameTime = 0f;
-            Time.unscaledGameTime = 0f;
             Time.frames = 0;
             Time.timeScale = 1f;
             Application.targetFrameRate = -1;
-            levelLoadTime = 0f;
             creatingInLimbo = false;
-            QuitRequested = false;
             Input.Reset();
             PlayerPrefs.Reload();
         }
@@ -168,7 +144,6 @@ namespace UnityEngine
                     SendMessageTo(b, "Update");
             }
             StepCoroutines();
-            RunInvokes();
             foreach (Behaviour b in behaviours.ToArray())
             {
                 if (b.running && b.started && !b.destroyed)
@@ -188,9 +163,7 @@ namespace UnityEngine
             RunDestroys();
             Input.EndFrame();
             gameTime += Time.deltaTime;
-            unscaledTime += Time.unscaledDeltaTime;
             Time.gameTime = (float)gameTime;
-            Time.unscaledGameTime = (float)unscaledTime;
             Time.frames++;
         }
 
@@ -291,12 +264,6 @@ namespace UnityEngine
             Input.touchList = touches == null ? new Touch[0] : (Touch[])touches.Clone();
         }
 
-        public static void SetScreen(int width, int height)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
-
         // ---------------------------------------------------------------- objects
 
         private static bool IsLiveScene(SceneData scene)
@@ -360,11 +327,8 @@ namespace UnityEngine
                 return go.transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (needed != null && go.GetComponent(needed) == null)
-                        AddComponent(go, needed);
-                }
+                if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null)
+                    AddComponent(go, req.m_Type0);
             }
             Component c = CreateComponent(go, type);
             Behaviour b = c as Behaviour;
@@ -569,14 +533,6 @@ namespace UnityEngine
             InvokeMessage(b, m, null);
         }
 
-        internal static void SendMessageTo(Behaviour b, string message, object argument)
-        {
-            MethodInfo m = FindMethod(b.GetType(), message);
-            if (m == null)
-                return;
-            InvokeMessage(b, m, m.GetParameters().Length == 0 ? null : new object[] { argument });
-        }
-
         internal static void InvokeMessage(Behaviour b, MethodInfo m, object[] args)
         {
             object result;
@@ -592,7 +548,7 @@ namespace UnityEngine
             IEnumerator routine = result as IEnumerator;
             MonoBehaviour mb = b as MonoBehaviour;
             if (routine != null && mb != null && !mb.destroyed && mb.gameObject.activeInHierarchy)
-                StartCoroutine(mb, routine, null);
+                StartCoroutine(mb, routine);
         }
 
         private static void RunStarts()
@@ -610,18 +566,6 @@ namespace UnityEngine
                         SendMessageTo(b, "Start");
                     }
                 }
-            }
-        }
-
-        internal static void RequestQuit()
-        {
-            if (QuitRequested)
-                return;
-            QuitRequested = true;
-            foreach (Behaviour b in behaviours.ToArray())
-            {
-                if (!b.destroyed && b.awoken)
-                    SendMessageTo(b, "OnApplicationQuit");
             }
         }
 
@@ -738,12 +682,10 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine c = new Coroutine();
             c.Owner = owner;
-            c.Root = routine;
-            c.MethodName = methodName;
             c.Stack.Push(routine);
             coroutines.Add(c);
             Advance(c);
@@ -877,55 +819,6 @@ namespace UnityEngine
             }
         }
 
-        // ---------------------------------------------------------------- Invoke
-
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeat)
-        {
-            invokes.Add(new InvokeEntry { Owner = owner, MethodName = methodName, Time = gameTime + time, Repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry e in invokes.ToArray())
-            {
-                if (e.Owner == (object)owner && (methodName == null || e.MethodName == methodName))
-                {
-                    e.Cancelled = true;
-                    invokes.Remove(e);
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (e.Owner == (object)owner && e.MethodName == methodName)
-                    return true;
-            }
-            return false;
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry e in invokes.ToArray())
-            {
-                if (e.Cancelled || e.Time > gameTime + 1e-6)
-                    continue;
-                if (e.Owner.destroyed)
-                {
-                    invokes.Remove(e);
-                    continue;
-                }
-                if (e.Repeat > 0f)
-                    e.Time += e.Repeat;
-                else
-                    invokes.Remove(e);
-                if (e.Owner.gameObject.activeInHierarchy)
-                    SendMessageTo(e.Owner, e.MethodName);
-            }
-        }
-
         // ---------------------------------------------------------------- scenes
 
         internal static List<SceneData> LoadedScenes()
@@ -939,23 +832,11 @@ namespace UnityEngine
             return list;
         }
 
-        internal static List<string> RegisteredSceneNames()
-        {
-            return new List<string>(sceneOrder);
-        }
-
-        internal static string SceneNameAt(int buildIndex)
-        {
-            return buildIndex >= 0 && buildIndex < sceneOrder.Count ? sceneOrder[buildIndex] : "#" + buildIndex;
-        }
-
         internal static void SetActiveScene(SceneData scene)
         {
             if (activeScene == scene)
                 return;
-            SceneData old = activeScene;
             activeScene = scene;
-            SceneManager.RaiseActiveChanged(old, scene);
         }
 
         internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode)
@@ -1007,9 +888,8 @@ namespace UnityEngine
             {
                 foreach (SceneData s in scenes.ToArray())
                     UnloadNow(s);
-                levelLoadTime = (float)gameTime;
             }
-            SceneData scene = new SceneData { name = name, buildIndex = sceneOrder.IndexOf(name), loaded = true, building = true };
+            SceneData scene = new SceneData { name = name, loaded = true, building = true };
             scenes.Add(scene);
             if (mode == LoadSceneMode.Single || activeScene == null)
                 SetActiveScene(scene);
@@ -1041,7 +921,6 @@ namespace UnityEngine
                 foreach (GameObject go in created)
                     RefreshObject(go);
             }
-            SceneManager.RaiseLoaded(scene, mode);
         }
 
         private static void UnloadNow(SceneData scene)
@@ -1059,7 +938,6 @@ namespace UnityEngine
                 if (next != null)
                     SetActiveScene(next);
             }
-            SceneManager.RaiseUnloaded(scene);
         }
     }
 

@@ -9,22 +9,10 @@ namespace UnityEngine
         internal static Vector3 mouse;
         internal static readonly bool[] mouseButtons = new bool[3];
         internal static readonly bool[] mouseDown = new bool[3];
-        internal static readonly bool[] mouseUp = new bool[3];
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         internal static Touch[] touchList = new Touch[0];
-        // Down/Up flags set by the host during frame N are seen during frame N+1 and cleared after it.
-        internal static bool clearAfterFrame;
-
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return true; } }
         public static Vector3 mousePosition { get { return mouse; } }
-        public static bool anyKey { get { return keys.Count > 0 || mouseButtons[0] || mouseButtons[1] || mouseButtons[2]; } }
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || mouseDown[0] || mouseDown[1] || mouseDown[2]; } }
         public static int touchCount { get { return touchList.Length; } }
-        public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 
         public static Touch GetTouch(int index)
         {
@@ -35,40 +23,28 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && mouseButtons[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && mouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && mouseUp[button]; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-
-        public static float GetAxis(string axisName) { return 0f; }
 
         internal static void SetMouse(Vector3 position, bool leftDown)
         {
             mouse = position;
             if (leftDown && !mouseButtons[0])
                 mouseDown[0] = true;
-            if (!leftDown && mouseButtons[0])
-                mouseUp[0] = true;
             mouseButtons[0] = leftDown;
         }
 
         internal static void SetKey(KeyCode key, bool down)
         {
-            if (down && keys.Add(key))
-                keysDown.Add(key);
-            if (!down && keys.Remove(key))
-                keysUp.Add(key);
+            if (down)
+                keys.Add(key);
+            else
+                keys.Remove(key);
         }
 
         internal static void EndFrame()
         {
             for (int i = 0; i < 3; i++)
-            {
                 mouseDown[i] = false;
-                mouseUp[i] = false;
-            }
-            keysDown.Clear();
-            keysUp.Clear();
         }
 
         internal static void Reset()
@@ -86,63 +62,20 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public TouchType type { get; set; }
     }
 
     public enum TouchPhase
     {
         Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
-    }
-
-    public enum TouchType
-    {
-        Direct,
-        Indirect,
-        Stylus
+        Moved
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 96f;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
-
-    public enum ScreenOrientation
-    {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-        Landscape = 3
     }
 
     public enum KeyCode

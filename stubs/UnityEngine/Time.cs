@@ -4,16 +4,10 @@ namespace UnityEngine
     public static class Time
     {
         internal static float gameTime;
-        internal static float unscaledGameTime;
         internal static int frames;
         private static float scale = 1f;
 
         public static float time { get { return gameTime; } }
-        public static float timeSinceLevelLoad { get { return gameTime - Engine.levelLoadTime; } }
-        public static float unscaledTime { get { return unscaledGameTime; } }
-        public static float realtimeSinceStartup { get { return unscaledGameTime; } }
-        public static int frameCount { get { return frames; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float timeScale
         {
@@ -33,11 +27,6 @@ namespace UnityEngine
         public static float deltaTime
         {
             get { return unscaledDeltaTime * scale; }
-        }
-
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
         }
     }
 }
