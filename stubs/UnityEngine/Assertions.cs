@@ -1,59 +1,8 @@
-// Stand-in for UnityEngine.Assertions: checks that throw AssertionException on failure.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.Assertions: the scripts name it only in `using`, so it holds nothing they use.
+// A namespace exists for another assembly only while it holds a type, so it holds one internal marker.
 namespace UnityEngine.Assertions
 {
-    public class AssertionException : Exception
+    internal static class NamespaceMarker
     {
-        public AssertionException(string message, string userMessage)
-            : base(userMessage == null ? message : message + "\n" + userMessage)
-        {
-        }
-    }
-
-    public static class Assert
-    {
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition)
-                throw new AssertionException("Value was False", message);
-        }
-
-        public static void IsFalse(bool condition, string message = null)
-        {
-            if (condition)
-                throw new AssertionException("Value was True", message);
-        }
-
-        public static void IsNull(object value, string message = null)
-        {
-            if (!IsNullValue(value))
-                throw new AssertionException("Value was not Null", message);
-        }
-
-        public static void IsNotNull(object value, string message = null)
-        {
-            if (IsNullValue(value))
-                throw new AssertionException("Value was Null", message);
-        }
-
-        public static void AreEqual<T>(T expected, T actual, string message = null)
-        {
-            if (!EqualityComparer<T>.Default.Equals(expected, actual))
-                throw new AssertionException("Values are not equal.\nExpected: " + expected + " == " + actual, message);
-        }
-
-        public static void AreNotEqual<T>(T expected, T actual, string message = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(expected, actual))
-                throw new AssertionException("Values are equal.\nExpected: " + expected + " != " + actual, message);
-        }
-
-        private static bool IsNullValue(object value)
-        {
-            Object o = value as Object;
-            return value == null || (o is Object && o == null);
-        }
     }
 }

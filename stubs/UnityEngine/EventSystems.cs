@@ -24,8 +24,6 @@ namespace UnityEngine.EventSystems
     {
         private static List<EventSystem> m_EventSystems = new List<EventSystem>();
 
-        private GameObject m_CurrentSelected;
-
         /// <summary>
         /// The first enabled EventSystem, or null when none is.
         /// </summary>
@@ -39,14 +37,8 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return m_CurrentSelected; }
-        }
-
         public void SetSelectedGameObject(GameObject selected)
         {
-            m_CurrentSelected = selected;
         }
 
         private void OnEnable()
@@ -74,9 +66,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public InputButton button = InputButton.Left;

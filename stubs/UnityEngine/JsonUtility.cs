@@ -32,17 +32,5 @@ namespace UnityEngine
                 return null;
             return JsonSerializer.Deserialize(json, type, options);
         }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            object source = FromJson(json, objectToOverwrite.GetType());
-            if (source == null)
-                return;
-            foreach (System.Reflection.FieldInfo f in objectToOverwrite.GetType().GetFields())
-            {
-                if (!f.IsInitOnly && !f.IsStatic)
-                    f.SetValue(objectToOverwrite, f.GetValue(source));
-            }
-        }
     }
 }

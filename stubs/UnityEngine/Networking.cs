@@ -10,10 +10,5 @@ namespace UnityEngine.Networking
         {
             return s == null ? null : WebUtility.UrlEncode(s);
         }
-
-        public static string UnEscapeURL(string s)
-        {
-            return s == null ? null : WebUtility.UrlDecode(s);
-        }
     }
 }

@@ -25,11 +25,6 @@ namespace UnityEngine
             get { return rayDirection; }
             set { rayDirection = value.normalized; }
         }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return rayOrigin + rayDirection * distance;
-        }
     }
 
     public struct RaycastHit
@@ -37,30 +32,14 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Collider collider { get; internal set; }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public class Collider : Component
     {
-        private bool isEnabled = true;
-
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set { isEnabled = value; }
-        }
-
-        public bool isTrigger { get; set; }
-
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            if (!isEnabled || !gameObject.activeInHierarchy)
+            if (!gameObject.activeInHierarchy)
                 return false;
             return Cast(ray, ref hitInfo, maxDistance);
         }
@@ -125,7 +104,6 @@ namespace UnityEngine
             hitInfo.point = worldPoint;
             hitInfo.normal = transform.TransformDirection(localNormal).normalized;
             hitInfo.distance = distance;
-            hitInfo.collider = this;
             return true;
         }
     }

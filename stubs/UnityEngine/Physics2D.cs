@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
 
         // The point in the collider's own space (before its offset), z ignored.
         internal Vector2 ToLocal(Vector2 point)
@@ -65,14 +64,6 @@ namespace UnityEngine
             paths[index] = (Vector2[])points.Clone();
         }
 
-        public int GetTotalPointCount()
-        {
-            int n = 0;
-            foreach (Vector2[] p in paths)
-                n += p.Length;
-            return n;
-        }
-
         // Even-odd rule over all paths, as holes are paths too.
         internal override bool Contains(Vector2 worldPoint)
         {
@@ -105,23 +96,9 @@ namespace UnityEngine
         }
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size = Vector2.one;
-
-        internal override bool Contains(Vector2 worldPoint)
-        {
-            Vector2 p = ToLocal(worldPoint);
-            return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f;
-        }
-    }
-
     public struct ContactPoint2D
     {
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
     }
 
     // The engine raises no collisions; this is the shape scripts receive.
@@ -130,21 +107,10 @@ namespace UnityEngine
         internal ContactPoint2D[] contacts = new ContactPoint2D[0];
 
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
 
         public GameObject gameObject
         {
             get { return collider == null ? null : collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
-
-        public int contactCount
-        {
-            get { return contacts.Length; }
         }
 
         public int GetContacts(ContactPoint2D[] results)

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.PlayerPrefs: key/values kept in a file in Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -61,47 +60,9 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value)
-        {
-            Put(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Put(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
         public static void SetString(string key, string value)
         {
             Put(key, "s:" + value);
-        }
-
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            string v = Get(key);
-            int result;
-            if (v != null && v.StartsWith("i:") && int.TryParse(v.Substring(2), NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
-                return result;
-            return defaultValue;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Get(key);
-            float result;
-            if (v != null && v.StartsWith("f:") && float.TryParse(v.Substring(2), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
-                return result;
-            return defaultValue;
         }
 
         public static string GetString(string key)
@@ -120,24 +81,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return Get(key) != null;
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (gate)
-            {
-                if (Values().Remove(key))
-                    Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                Values().Clear();
-                Save();
-            }
         }
 
         public static void Save()

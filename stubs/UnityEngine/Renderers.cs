@@ -14,11 +14,6 @@ namespace UnityEngine
             set { isEnabled = value; }
         }
 
-        public bool isVisible
-        {
-            get { return isEnabled && gameObject.activeInHierarchy; }
-        }
-
         public Material sharedMaterial { get; set; }
 
         // Reading material gives this renderer its own copy, as Unity does.
@@ -39,17 +34,10 @@ namespace UnityEngine
                 sharedMaterial = value;
             }
         }
-
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingOrder { get; set; }
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -58,10 +46,6 @@ namespace UnityEngine
 
         public bool loop { get; set; }
         public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
 
         public int positionCount
         {
@@ -75,60 +59,18 @@ namespace UnityEngine
             }
         }
 
-        public void SetPosition(int index, Vector3 position)
-        {
-            points[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return points[index];
-        }
-
         public void SetPositions(Vector3[] positions)
         {
             for (int i = 0; i < positions.Length && i < points.Count; i++)
                 points[i] = positions[i];
         }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = 0;
-            for (; n < positions.Length && n < points.Count; n++)
-                positions[n] = points[n];
-            return n;
-        }
-    }
-
-    public class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-
-        public void Clear()
-        {
-        }
     }
 
     public class Light : Behaviour
     {
-        public float intensity = 1f;
-        public Color color = Color.white;
-        public float range = 10f;
-        public LightType type = LightType.Point;
     }
 
-    public enum LightType
-    {
-        Spot,
-        Directional,
-        Point,
-        Area
-    }
-
-    // Plays in game time: alive while playing and, unless it loops, until duration + start lifetime.
+    // Plays in game time: alive while playing, until duration + start lifetime.
     public class ParticleSystem : Behaviour
     {
         private bool playing;
@@ -150,19 +92,11 @@ namespace UnityEngine
             }
 
             public float duration { get { return system.duration; } set { system.duration = value; } }
-            public bool loop { get { return system.loop; } set { system.loop = value; } }
-            public bool playOnAwake { get { return system.playOnAwake; } set { system.playOnAwake = value; } }
             public float startLifetime { get { return system.startLifetime; } set { system.startLifetime = value; } }
-            public float simulationSpeed { get { return system.simulationSpeed; } set { system.simulationSpeed = value; } }
-            public Color startColor { get { return system.startColor; } set { system.startColor = value; } }
         }
 
         internal float duration = 5f;
-        internal bool loop;
-        internal bool playOnAwake = true;
         internal float startLifetime = 5f;
-        internal float simulationSpeed = 1f;
-        internal Color startColor = Color.white;
 
         public MainModule main
         {
@@ -171,7 +105,7 @@ namespace UnityEngine
 
         private void OnEnable()
         {
-            if (playOnAwake && !playing)
+            if (!playing)
                 Play(false);
         }
 
@@ -179,34 +113,7 @@ namespace UnityEngine
         {
             if (!playing)
                 return false;
-            if (loop)
-                return true;
-            return Time.time - startTime < (duration + startLifetime) / (simulationSpeed <= 0f ? 1f : simulationSpeed);
-        }
-
-        public bool isPlaying
-        {
-            get { return playing && (loop || Time.time - startTime < duration); }
-        }
-
-        public bool isStopped
-        {
-            get { return !AliveSelf(); }
-        }
-
-        public bool isPaused
-        {
-            get { return false; }
-        }
-
-        public float time
-        {
-            get { return playing ? (float)(Time.time - startTime) : 0f; }
-        }
-
-        public void Play()
-        {
-            Play(true);
+            return Time.time - startTime < duration + startLifetime;
         }
 
         public void Play(bool withChildren)
@@ -221,41 +128,6 @@ namespace UnityEngine
                         child.Play(false);
                 }
             }
-        }
-
-        public void Stop()
-        {
-            Stop(true);
-        }
-
-        public void Stop(bool withChildren)
-        {
-            playing = false;
-            if (withChildren)
-            {
-                foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>(true))
-                {
-                    if (child != this)
-                        child.Stop(false);
-                }
-            }
-        }
-
-        public void Clear()
-        {
-        }
-
-        public void Clear(bool withChildren)
-        {
-        }
-
-        public void Emit(int count)
-        {
-        }
-
-        public bool IsAlive()
-        {
-            return IsAlive(true);
         }
 
         public bool IsAlive(bool withChildren)
@@ -278,15 +150,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public AnimationClip clip;
-        public bool playAutomatically = true;
-        private bool playing;
-
-        public bool isPlaying
-        {
-            get { return playing; }
-        }
-
-        public string LastPlayed { get; private set; }
 
         public int PlayCount { get; private set; }
 
@@ -297,21 +160,13 @@ namespace UnityEngine
 
         public bool Play(string animation)
         {
-            playing = true;
-            LastPlayed = animation;
             PlayCount++;
             return true;
-        }
-
-        public void Stop()
-        {
-            playing = false;
         }
     }
 
     public class AnimationClip : Object
     {
-        public float length { get; set; }
     }
 
     public enum TextAnchor
@@ -320,18 +175,6 @@ namespace UnityEngine
         UpperCenter,
         UpperRight,
         MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
-    }
-
-    public enum FontStyle
-    {
-        Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
+        MiddleCenter
     }
 }

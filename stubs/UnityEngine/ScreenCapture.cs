@@ -24,15 +24,5 @@ namespace UnityEngine
                 Directory.CreateDirectory(dir);
             File.WriteAllBytes(path, BlankPng());
         }
-
-        public static void CaptureScreenshot(string filename, int superSize)
-        {
-            CaptureScreenshot(filename);
-        }
-
-        public static Texture2D CaptureScreenshotAsTexture()
-        {
-            return new Texture2D(Screen.width, Screen.height);
-        }
     }
 }

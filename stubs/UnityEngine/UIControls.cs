@@ -260,61 +260,23 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private float m_MinValue = 0f;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
 
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         /// <summary>
-        /// Kept between minValue and maxValue (rounded with wholeNumbers); a change fires
-        /// onValueChanged with the new value.
+        /// Kept between 0 and 1 (Unity's default range); a change fires onValueChanged with the
+        /// new value.
         /// </summary>
         public float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value, true); }
         }
 
         private void Set(float input, bool sendCallback)
         {
-            var new_value = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers)
-            {
-                new_value = Mathf.Round(new_value);
-            }
-
+            var new_value = Mathf.Clamp(input, 0f, 1f);
             if (m_Value == new_value)
             {
                 return;
@@ -331,19 +293,12 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
-        [Serializable]
         public class SubmitEvent : UnityEvent<string>
         {
         }
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private int m_CharacterLimit;
-
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         /// <summary>
         /// Raised by whoever ends the editing (the host, after typing).
@@ -352,7 +307,7 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// Setting the text is also how the host types: text past characterLimit (when above 0)
-        /// is cut, and a change fires onValueChanged.
+        /// is cut.
         /// </summary>
         public string text
         {
@@ -371,7 +326,6 @@ namespace UnityEngine.UI
                 }
 
                 m_Text = new_text;
-                onValueChanged.Invoke(m_Text);
             }
         }
 
