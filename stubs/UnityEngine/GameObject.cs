@@ -48,8 +48,6 @@ namespace UnityEngine
             set { tagName = value ?? "Untagged"; }
         }
 
-        public int layer { get; set; }
-
         public bool activeSelf
         {
             get { return active; }
