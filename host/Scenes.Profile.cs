@@ -47,7 +47,7 @@ public static partial class Scenes
         }
 
         /// <summary>A button under parent that shows (or hides) target.</summary>
-        static Button Switch(string name, Transform parent, GameObject target, bool show)
+        internal static Button Switch(string name, Transform parent, GameObject target, bool show)
         {
             Button button = Ui.Button(name, parent);
             ProfileSwitch action = button.gameObject.AddComponent<ProfileSwitch>();

@@ -171,7 +171,7 @@ public static partial class Scenes
         {
             GameObject root = Engine.MakePrefab("Leaderboard");
             RaitingWnd window = root.AddComponent<RaitingWnd>();
-            Labelled(Ui.Button("Close", root.transform, () => root.SetActive(false)), "Close");
+            Labelled(ProfileArea.Switch("Close", root.transform, root, false), "Close");
             Set(window, "Top1", RaitingRow(root.transform, "Top1", fullInfo));
             Set(window, "Top2", RaitingRow(root.transform, "Top2", fullInfo));
             Set(window, "Top3", RaitingRow(root.transform, "Top3", fullInfo));

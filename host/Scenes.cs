@@ -116,6 +116,7 @@ public static partial class Scenes
         hangar.Lobby.mainCamera = hangar.MainCamera;
         hangar.Lobby.UICanvas = canvas;
         hangar.Lobby.JoinButton = Ui.Button("Join", canvas);
+        hangar.Lobby.JoinButton.GetComponentInChildren<Text>().gameObject.AddComponent<LocalizedText>().Key = "JOIN_BTN";
         hangar.Lobby.SquadBattleTimer = Ui.Text("SquadBattleTimer", canvas);
 
         hangar.Balance = Ui.Fill(Ui.Add<BalancePanel>("Balance", canvas));

@@ -113,7 +113,7 @@ public class FriendsListPanel : MonoBehaviour
 			ShortInfoInstances.ContainsKey(info.Id) == false)
 		{
 			GameObject instance =  Instantiate(ShortInfoPrefab, Content.transform);
-			PlayerShortInfoItem item = instance.GetComponentInChildren<PlayerShortInfoItem>();
+			PlayerShortInfoItem item = instance.GetComponentInChildren<PlayerShortInfoItem>(true);
 			item.SetShortInfo(info, true, true, false);
 			item.isSquadMode = Mode == FriendsWndController.WindowMode.Squad;
 			ShortInfoInstances.Add(info.Id, instance);

@@ -206,6 +206,7 @@ public class BattleTests
         game.Click("Canvas/Controls/ControlPanel/LeaveBtn");
         game.Until(() => ResultShown(), "the result window");
         Assert.True(Data().LeaveBattlePressed);
+        game.Until(() => Data().CurrentState == Battle.State.Finished && !Engine.Find(ResultWnd + "/SpectateBtn").activeSelf, "the battle's end, seen after leaving");
         lock (game.Server.Sync)
         {
             Account account = game.Server.FindAccount(id);

@@ -53,8 +53,8 @@ public class SocialTests
 
     static void Search(Game game, string name)
     {
-        game.Type("FriendsWnd(Clone)/Search/Input", name);
-        game.Click("FriendsWnd(Clone)/Search/Find");
+        game.Type("Search/Input", name);
+        game.Click("Search/Find");
     }
 
     /// <summary>The player asks, the game accepts through its own path: both are friends.</summary>
@@ -86,6 +86,8 @@ public class SocialTests
         lock (game.Server.Sync)
             game.Server.FindAccount(bravo.Id).Kills = 7;
 
+        game.Click("Canvas/Avatar/AvatarBtn");
+        game.Click("FriendsWnd(Clone)/Close");
         game.Click("Canvas/SquadPanel/Friends/Button");
         game.Until(() => game.Shows(T("NO_FRIENDS_TEXT")), "the empty friend list");
         Search(game, "bravo");
@@ -348,6 +350,8 @@ public class SocialTests
             Assert.Equal("10", rows.GetChild(1).Find("Score").GetComponent<Text>().text);
             Assert.False(rows.GetChild(1).Find("Me").gameObject.activeSelf);
             Assert.False(Engine.Find("Canvas/Leaderboard(Clone)/Top1/Me").activeSelf);
+            game.Click("Leaderboard(Clone)/Close");
+            Assert.False(game.Has("Leaderboard(Clone)"));
         }
         finally
         {

@@ -28,6 +28,8 @@ namespace GameServer
             /// <summary>The player's part is over (result sent, or it left).</summary>
             public bool Done;
             public bool Left;
+            /// <summary>Gone to the hangar or offline: it no longer watches the battle.</summary>
+            public bool Gone;
         }
 
         public enum BattlePhase { Ready, Moves, Damage }
@@ -65,7 +67,7 @@ namespace GameServer
 
         public BattleRoom FindBattle(int account_id)
         {
-            return Battles.Find(b => b.Players.Any(p => p.Id == account_id && !p.IsAI && !p.Left));
+            return Battles.Find(b => b.Players.Any(p => p.Id == account_id && !p.IsAI && !p.Gone));
         }
 
         /// <summary>Health of a ship with its installed modules, as the ship prefabs have it.</summary>
@@ -170,7 +172,7 @@ namespace GameServer
 
         void Broadcast(BattleRoom battle, object message)
         {
-            foreach (BattlePlayer p in battle.Players.Where(p => !p.IsAI && !p.Left))
+            foreach (BattlePlayer p in battle.Players.Where(p => !p.IsAI && !p.Gone))
                 SendTo(p.Id, message);
         }
 
@@ -385,20 +387,22 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The player leaves: before its part ended it is a defeat; the others go on without it.
+        /// The player leaves: before its part ended it is a defeat, and it still watches to the
+        /// battle's end; after that (the hangar) or with its session closed it is gone. The others
+        /// go on without it.
         /// </summary>
-        void LeaveBattle(int account_id)
+        void LeaveBattle(int account_id, bool closed)
         {
             BattleRoom battle = FindBattle(account_id);
             if (battle == null)
                 return;
             BattlePlayer player = FindPlayer(battle, account_id);
+            player.Gone = player.Done || closed;
             if (!player.Done)
             {
                 player.Left = true;
                 GiveResult(battle, player);
             }
-            player.Left = true;
             if (!ActiveHumans(battle).Any())
                 EndBattle(battle);
             else if (battle.Phase == BattlePhase.Moves && ActiveHumans(battle).All(p => p.MoveIn))
@@ -409,12 +413,12 @@ namespace GameServer
 
         void Handle(Session s, CBattleEnd cmd)
         {
-            LeaveBattle(s.AccountId);
+            LeaveBattle(s.AccountId, false);
         }
 
         void OnSessionClosedBattle(Session s)
         {
-            LeaveBattle(s.AccountId);
+            LeaveBattle(s.AccountId, true);
         }
 
         void Handle(Session s, CCriticalEffect cmd)
@@ -437,7 +441,7 @@ namespace GameServer
         {
             if (Sessions.Count == 0 && Battles.Count == 0)
             {
-                BattleTicker.Dispose();
+                BattleTicker?.Dispose();
                 BattleTicker = null;
                 return;
             }

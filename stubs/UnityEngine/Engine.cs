@@ -792,7 +792,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (c.Done || (c.Owner != null && c.Owner.destroyed))
+                if (c.Done || ((object)c.Owner != null && c.Owner.destroyed))
                     continue;
                 bool ready;
                 try
@@ -814,7 +814,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (!c.Done && c.Waiting == endOfFrameMarker && (c.Owner == null || !c.Owner.destroyed))
+                if (!c.Done && c.Waiting == endOfFrameMarker && ((object)c.Owner == null || !c.Owner.destroyed))
                     Advance(c);
             }
         }

@@ -38,11 +38,11 @@ namespace UnityEngine.Events
 
         /// <summary>
         /// The listeners at the time of the call: adding or removing during Invoke changes the
-        /// next Invoke only.
+        /// next Invoke only. As Unity, a listener whose target is a destroyed object is skipped.
         /// </summary>
         protected Delegate[] GetCalls()
         {
-            return m_Calls.ToArray();
+            return m_Calls.FindAll(c => !(c.Target is Object target) || target).ToArray();
         }
     }
 

@@ -14,14 +14,13 @@ namespace UnityEngine
             return (byte[])png.Clone();
         }
 
-        // A relative path is taken from the persistent data folder, as on the Android player.
+        // A relative path is taken from the working folder, as in the editor the level-design tools run in.
         public static void CaptureScreenshot(string filename)
         {
-            string path = Path.Combine(Application.persistentDataPath, filename);
-            string dir = Path.GetDirectoryName(path);
+            string dir = Path.GetDirectoryName(filename);
             if (!string.IsNullOrEmpty(dir))
                 Directory.CreateDirectory(dir);
-            File.WriteAllBytes(path, BlankPng());
+            File.WriteAllBytes(filename, BlankPng());
         }
     }
 }
