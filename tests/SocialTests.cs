@@ -235,6 +235,7 @@ public class SocialTests
     {
         using Game game = Hangar();
         using Player bravo = Player.Named(game.Server.Port, "Bravo");
+        using Player charlie = Player.Named(game.Server.Port, "Charlie");
         Befriend(game, bravo);
         OpenFriends(game);
         game.Until(() => Row("FriendsList", "Bravo") != null && Row("FriendsList", "Bravo").SquadButton.interactable, "Bravo online in the list");
@@ -261,6 +262,11 @@ public class SocialTests
         game.Until(() => game.Shows(string.Format(T("SQ_JOIN_MESSAGE"), "Bravo")), "the join prompt");
         game.Click(Box + "Yes");
         game.Until(() => UserManager.GetInstance().GetThisPlayerSquadStatus() == SquadMemberStatus.Active, "joined Bravo's squad");
+        // Charlie never answers the call, so it waits out its time instead of flying once I answer.
+        bravo.Send(new CInviteSquad(charlie.Id));
+        charlie.WaitFor<SJoinSquadRequest>();
+        charlie.Send(new CJoinSquad(QueryStatusCode.Ok));
+        game.Until(() => Squad(game).Members.TryGetValue(charlie.Id, out SquadMemberStatus status) && status == SquadMemberStatus.Active, "Charlie in the squad");
         bravo.Send(new CJoinSquadBattle(QueryStatusCode.Ok));
         Confirm(game, "SQ_MB_LEADER_INIT_BATTLE");
         game.Until(() => Engine.Find("Canvas/SquadBattleTimer").activeSelf && game.Shows("SquadBattleTimer \"00:"), "the countdown");
