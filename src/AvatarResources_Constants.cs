@@ -22,7 +22,6 @@ public static class AvatarResources_Constants
         new AvatarResourceDescription(8, AvatarType.Default, null, "avatar_8", 0, 0, 0, string.Empty),
         new AvatarResourceDescription(9, AvatarType.Default, null, "avatar_9", 0, 0, 0, string.Empty),
 
-
         // Bonus avatars: achievement id (AvatarWndItemScript.AchievementType) and the progress
         // needed, or the store product.
         new AvatarResourceDescription(31, AvatarType.Bonus, null, "avatar_31", 0, 3, 1, "avatar_31"),   // Pilot
