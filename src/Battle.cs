@@ -64,6 +64,11 @@ public class Battle
 
     bool isGotResult;
     bool isMoveSent;
+    /// <summary>
+    /// Index of the player whose client steers the AI ships, as the last SMoveStart named it; -1
+    /// before the first move.
+    /// </summary>
+    int aiHostIdx = -1;
 
     public bool IsGotResult()
     {
@@ -82,12 +87,13 @@ public class Battle
     }
 
     /// <summary>
-    /// The client of the human player with the lowest index steers the AI ships, sends their moves
-    /// and reports their damage and crits.
+    /// The client of the first human player still playing (the server names it in SMoveStart; the
+    /// first human until then) steers the AI ships, sends their moves and reports their damage and
+    /// crits.
     /// </summary>
     public bool IsAIHost()
     {
-        PlayerBattleInfo host = Players.Find(p => !p.IsAI);
+        PlayerBattleInfo host = aiHostIdx >= 0 && aiHostIdx < Players.Count ? Players[aiHostIdx] : Players.Find(p => !p.IsAI);
         return host != null && host.Id == UserManager.GetInstance().GetId();
     }
 
@@ -204,9 +210,9 @@ public class Battle
 
     /// <summary>
     /// SMoveStart: places the moving points of the ships other clients steer, uses their
-    /// abilities, and starts the move.
+    /// abilities, takes the AI host for this move's reports and the next moves, and starts the move.
     /// </summary>
-    public void StartMove(CPlayerMove.Move[] moves)
+    public void StartMove(CPlayerMove.Move[] moves, byte ai_host_idx)
     {
         Dispatcher.instance.InvokeOnMainThread(() =>
         {
@@ -226,6 +232,7 @@ public class Battle
                 }
             }
 
+            aiHostIdx = ai_host_idx;
             isMoveSent = false;
             if (OnMoveStartEvent != null)
             {

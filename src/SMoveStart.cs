@@ -5,6 +5,10 @@
 public class SMoveStart
 {
     public CPlayerMove.Move[] Moves = new CPlayerMove.Move[0];
+    /// <summary>
+    /// Index of the player whose client steers the AI ships from this move on.
+    /// </summary>
+    public byte AIHostIdx;
 
     public SMoveStart()
     {
@@ -15,7 +19,7 @@ public class SMoveStart
         Battle battle = UserManager.GetInstance().GetBattleData();
         if (battle != null)
         {
-            battle.StartMove(Moves);
+            battle.StartMove(Moves, AIHostIdx);
         }
     }
 }

@@ -201,8 +201,30 @@ public class BattleTests
     public void LeavingTellsServerAndCountsDefeat()
     {
         using var game = new Game();
-        Join(game);
+        Hangar(game);
         int id = UserManager.GetInstance().GetId();
+        // A squad battle whose leader, the first of its players, steers the AI ships until it leaves.
+        using Player leader = Player.Named(game.Server.Port, "Leader");
+        leader.Send(new CInviteSquad(id));
+        game.Until(() => game.Shows(string.Format(SocialTests.T("SQ_JOIN_MESSAGE"), "Leader")), "the join prompt");
+        game.Click(SocialTests.Box + "Yes");
+        game.Until(() => UserManager.GetInstance().GetThisPlayerSquadStatus() == SquadMemberStatus.Active, "in the leader's squad");
+        leader.Send(new CJoinSquadBattle(QueryStatusCode.Ok));
+        SocialTests.Confirm(game, "SQ_MB_LEADER_INIT_BATTLE");
+        leader.WaitFor<SBattleStart>();
+        leader.Send(new CReadyForBattleCmd());
+        game.Until(() => Data() != null && Data().CurrentState == Battle.State.InProgress && Data().Players.All(p => p.Ship != null)
+            && Engine.Find(MoveButton).GetComponent<Button>().interactable, "the squad battle in progress");
+        leader.Send(new CBattleEnd());
+        game.Until(() => Room(game).Players[0].Done, "the leader gone");
+        PlayMove(game);
+        leader.Clear();
+        game.Click(MoveButton);
+        // The AI ships play on, steered here now, and the leader's ship deals no more damage.
+        Assert.Contains(leader.WaitFor<SMoveStart>().Moves, move => Data().Players[move.Idx].IsAI);
+        leader.Send(new CBattleDamage(new[] { new CBattleDamage.Damage { Target = Enemy().Idx, Owner = 0, Value = 50f } }));
+        game.Until(() => Room(game).MovesPlayed == 2, "the second move played");
+        Assert.Equal(0f, Room(game).Players[0].Damage);
         game.Click("Canvas/Controls/ControlPanel/LeaveBtn");
         game.Until(() => ResultShown(), "the result window");
         Assert.True(Data().LeaveBattlePressed);

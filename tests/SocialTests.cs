@@ -8,9 +8,9 @@ using Xunit;
 /// <summary>Jobs 6 to 9: friends, chat, squad and leaderboard, with a second player over the protocol.</summary>
 public class SocialTests
 {
-    const string Box = "Canvas/MessageBox/Window/";
+    internal const string Box = "Canvas/MessageBox/Window/";
 
-    static string T(string key)
+    internal static string T(string key)
     {
         return LocalizationManager.GetInstance().GetText(key);
     }
@@ -45,7 +45,7 @@ public class SocialTests
             && row.AvatarNicknamePrefab.GetComponent<AvatarNicknameScript>().NickName.text == name);
     }
 
-    static void Confirm(Game game, string key)
+    internal static void Confirm(Game game, string key)
     {
         game.Until(() => game.Shows(T(key)), "the box " + key);
         game.Click(Box + "Yes");

@@ -43,6 +43,8 @@ namespace GameServer
             public List<CPlayerMove.Move> Moves = new List<CPlayerMove.Move>();
             public int MovesLeft;
             public int MovesPlayed;
+            /// <summary>Index of the human whose client steers the AI ships this move: the first still playing.</summary>
+            public int AIHost;
             public long Deadline;
             /// <summary>Crits reported, as (player index, effect).</summary>
             public List<KeyValuePair<byte, byte>> Crits = new List<KeyValuePair<byte, byte>>();
@@ -232,7 +234,8 @@ namespace GameServer
             }
             battle.Phase = BattlePhase.Damage;
             battle.Deadline = Now() + BattleTimeout;
-            Broadcast(battle, new SMoveStart { Moves = battle.Moves.ToArray() });
+            battle.AIHost = battle.Players.FindIndex(p => !p.IsAI && !p.Done);
+            Broadcast(battle, new SMoveStart { Moves = battle.Moves.ToArray(), AIHostIdx = (byte)battle.AIHost });
             battle.Moves.Clear();
         }
 
@@ -245,14 +248,15 @@ namespace GameServer
             if (sender.DamageIn)
                 return;
             sender.DamageIn = true;
-            bool is_ai_host = battle.Players.First(p => !p.IsAI) == sender;
+            bool is_ai_host = battle.AIHost == battle.Players.IndexOf(sender);
             foreach (CBattleDamage.Damage damage in cmd.Damages ?? new CBattleDamage.Damage[0])
             {
                 if (damage == null || damage.Target >= battle.Players.Count || damage.Owner >= battle.Players.Count)
                     continue;
                 BattlePlayer owner = battle.Players[damage.Owner];
                 BattlePlayer target = battle.Players[damage.Target];
-                if ((owner != sender && !(owner.IsAI && is_ai_host)) || target.Health <= 0f)
+                // A ship whose player left deals no more damage.
+                if ((owner == sender ? sender.Done : !(owner.IsAI && is_ai_host)) || target.Health <= 0f)
                     continue;
                 if (damage.Value < 0f)
                 {
