@@ -255,7 +255,7 @@ namespace GameServer
                     continue;
                 BattlePlayer owner = battle.Players[damage.Owner];
                 BattlePlayer target = battle.Players[damage.Target];
-                // A ship whose player left deals no more damage.
+                // A ship whose player left or was destroyed deals no more damage.
                 if ((owner == sender ? sender.Done : !(owner.IsAI && is_ai_host)) || target.Health <= 0f)
                     continue;
                 if (damage.Value < 0f)
