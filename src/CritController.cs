@@ -243,11 +243,12 @@ public class CritController : MonoBehaviour {
             // Network events may arrive off the main thread, and Unity calls must run on it.
             Dispatcher.instance.InvokeOnMainThread(() =>
             {
-                if (effect == null) return;
+                // Calls queued before this one ran may have started the effect or filled both slots.
+                if (effect == null || effect.GetMovesLeft() != 0 || (active_effects[0] != null && active_effects[1] != null)) return;
 
                 effect.Enable();
 
-                // Fills the first free slot; OnHit makes sure one is still free.
+                // Fills the first free slot.
                 if (active_effects[0] == null)
                 {
                     active_effects[0] = effect;
@@ -295,7 +296,7 @@ public class CritController : MonoBehaviour {
         if (shipController.CriticalEffectsPanel != null)
         {
             // Panel is hidden when no effect is active.
-            shipController.CriticalEffectsPanel.gameObject.SetActive(shipController.CritDescription.text != string.Empty);
+            shipController.CriticalEffectsPanel.gameObject.SetActive(description != string.Empty);
         }
     }
 

@@ -51,6 +51,7 @@ public class EnvironmentActorScript : BaseActor {
         if (TimePast < 2.0f)
         {
             TotalTimePast += 2.0f - TimePast;
+            TimePast = 2.0f;
             // Called directly so the position catches up before IsMoving is cleared and Update
             // stops moving it.
             Update();

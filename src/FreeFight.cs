@@ -12,6 +12,7 @@ public class FreeFight : ITransition
     Battle.Result result = new Battle.Result();
     int Team2Count;
     MoveEventTriger EventTrigger;
+    bool IsFinished;
 
     /// <summary>
     /// Wraps the handler so each subscription remembers which ship raised the event, since the
@@ -110,10 +111,11 @@ public class FreeFight : ITransition
 
         Debug.Log("OnShipDestroyed: Enemies count: " + Team2Count.ToString());
 
-        // Runs once per ship death; a second end condition, such as the player dying after all
-        // enemies, would report the result and mark training done again.
-        if (ship.gameObject.tag == "Player" || Team2Count == 0)
+        // Runs once per ship death; only the first end condition reports the result and marks
+        // training done, so the player dying after all enemies changes nothing.
+        if (!IsFinished && (ship.gameObject.tag == "Player" || Team2Count == 0))
         {
+            IsFinished = true;
             // Health 1 marks a win (no enemies left) and 0 a loss, whatever the player ship's real
             // health.
             result.health = Team2Count > 0 ? 0 : 1;

@@ -39,7 +39,7 @@ public abstract class ICritical : MonoBehaviour
     {
         enabled = true;
         Enabled();
-        if (event_sysytem.IsMoving)
+        if (event_sysytem != null && event_sysytem.IsMoving)
         {
             movesLeft++;
         }
@@ -58,8 +58,17 @@ public abstract class ICritical : MonoBehaviour
             }
         }
 
-        // Starts inactive until Enable is called.
-        enabled = false;
+        // Starts inactive unless Enable was called first.
+        enabled = movesLeft > 0;
+    }
+
+    private void OnDestroy()
+    {
+        if (event_sysytem != null)
+        {
+            event_sysytem.onStartMove.RemoveListener(OnStartMove);
+            event_sysytem.onStoptMove.RemoveListener(OnStopMove);
+        }
     }
 
     private void OnStartMove()

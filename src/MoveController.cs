@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Collections.Generic;
 using System.Collections;
@@ -24,7 +25,7 @@ public class MoveController : MonoBehaviour
     const string root_folder = "InitScene/";
 
     /// <summary>
-    /// Each line is "x,y,z,health"; z holds the ability id or -1. Parsing uses the current culture,
+    /// Each line is "x,y,z,health"; z holds the ability id or -1. Numbers use the invariant culture,
     /// and an empty trailing line throws and stops parsing.
     /// </summary>
     void ParseMoveData(string[] data)
@@ -32,8 +33,8 @@ public class MoveController : MonoBehaviour
         foreach (string s in data)
         {
             string[] d = s.Split(',');
-            Moves.Add(new Vector3(float.Parse(d[0]), float.Parse(d[1]), float.Parse(d[2])));
-            Health.Add(float.Parse(d[3]));
+            Moves.Add(new Vector3(float.Parse(d[0], CultureInfo.InvariantCulture), float.Parse(d[1], CultureInfo.InvariantCulture), float.Parse(d[2], CultureInfo.InvariantCulture)));
+            Health.Add(float.Parse(d[3], CultureInfo.InvariantCulture));
         }
     }
 
@@ -126,6 +127,11 @@ public class MoveController : MonoBehaviour
                 }
             }
         }
+
+        if (writer != null)
+        {
+            writer.Close();
+        }
     }
 
     /// <summary>
@@ -146,7 +152,7 @@ public class MoveController : MonoBehaviour
             vec.z = -1;
         }
 
-        writer.WriteLine("{0},{1},{2},{3}", vec.x, vec.y, vec.z, ThisShip.health);
+        writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", vec.x, vec.y, vec.z, ThisShip.health));
         writer.Flush();
     }
 

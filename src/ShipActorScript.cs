@@ -147,6 +147,14 @@ public class ShipActorScript : BaseActor
         }
     }
 
+    public void OnDestroy()
+    {
+        if (PlayerInfo != null)
+        {
+            UserManager.GetInstance().OnGetShortInfo -= OnGetShortInfo;
+        }
+    }
+
     public bool IsThisPlayerControlled()
     {
         if (IsOffline)

@@ -87,8 +87,9 @@ public class ShipScript : ShipActorScript
         }
     }
 
-    void OnDestroy()
+    new void OnDestroy()
     {
+        base.OnDestroy();
         if (moveEvents != null)
         {
             moveEvents.onStartMove.RemoveListener(OnStartMove);

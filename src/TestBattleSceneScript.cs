@@ -393,8 +393,10 @@ public class TestBattleSceneScript : MonoBehaviour
 
         if (!isPlayingMove)
         {
-			// Throws when no MoveEventTriger was found in the state-change handler.
-			moveEventTriger.trigger.interactable = false;
+			if (moveEventTriger != null)
+			{
+				moveEventTriger.trigger.interactable = false;
+			}
             TimeLeftValue.gameObject.SetActive(false);
             WaitingControl.gameObject.SetActive(true);
             if (!BattleData.IsGotResult())

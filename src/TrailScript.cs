@@ -8,10 +8,11 @@ using UnityEngine.EventSystems;
 public class TrailScript : MonoBehaviour {
     public float LifeTime;
     private bool IsMoving;
+    private MoveEventTriger moveTriggers;
 
     void Start () {
         IsMoving = true;
-		var moveTriggers = FindObjectOfType<EventSystem>().GetComponent<MoveEventTriger>();
+		moveTriggers = FindObjectOfType<EventSystem>().GetComponent<MoveEventTriger>();
         moveTriggers.onStartMove.AddListener(StartMove);
         moveTriggers.onStoptMove.AddListener(StopMove);
     }
@@ -24,6 +25,15 @@ public class TrailScript : MonoBehaviour {
     private void StopMove()
     {
         IsMoving = false;
+    }
+
+    void OnDestroy()
+    {
+        if (moveTriggers != null)
+        {
+            moveTriggers.onStartMove.RemoveListener(StartMove);
+            moveTriggers.onStoptMove.RemoveListener(StopMove);
+        }
     }
 
     void OnAnimationFinish()
