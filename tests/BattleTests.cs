@@ -54,7 +54,7 @@ public class BattleTests
     }
 
     /// <summary>A shell flying along the given direction.</summary>
-    static Transform Shell(Vector3 direction)
+    internal static Transform Shell(Vector3 direction)
     {
         Transform shell = new GameObject("Shell").transform;
         shell.rotation = Quaternion.LookRotation(Vector3.forward, direction);
@@ -146,6 +146,33 @@ public class BattleTests
         PlayMove(game);
         Assert.Equal(2, Room(game).Crits.Count(c => c.Key == me.Idx));
         Assert.Equal(2, landed);
+    }
+
+    [Fact]
+    public void CritsRolledTogetherFillOnlyTheFreeSlot()
+    {
+        using var game = new Game();
+        Join(game);
+        PlayerBattleInfo me = Data().GetThisPlayer();
+        ShipScript ship = Ship(me);
+        Vector3 heading = ship.transform.up;
+        int landed = 0;
+        Data().OnCriticalEffectEvent += (idx, effect) => { if (idx == me.Idx) landed++; };
+
+        ship.Hit(1f, 1f, 255, Shell(-heading));
+        game.Until(() => landed == 1 && ship.CritDescription.text.Length > 0, "the weapon crit");
+        // Two shells from behind in one frame, while one slot is free: this seed rolls a moving
+        // crit for the first and a mobility crit for the second.
+        Random.InitState(461);
+        ship.Hit(1f, 1f, 255, Shell(heading));
+        ship.Hit(1f, 1f, 255, Shell(heading));
+        game.Until(() => landed == 3, "both crits back from the server");
+        Engine.Frame();
+        Engine.Frame();
+        ICritical[] running = ship.GetComponents<ICritical>().Where(c => c.enabled).ToArray();
+        Assert.Equal(2, running.Length);
+        Assert.All(running, c => Assert.Contains(c.GetDescription(), ship.CritDescription.text));
+        Assert.Contains(Game.Text("MOVE_CRIT_HINT"), ship.CritDescription.text);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -281,6 +282,26 @@ public class TrainingTests
             Move(game);
             Assert.Equal("0,6,-1,120", File.ReadAllText("TrainingFalcon.txt").Trim());
 
+            // A machine whose culture writes decimal commas records a point between whole units.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                Transform ship = GameObject.FindWithTag("Player").transform;
+                Settle(game);
+                Drag(ship.TransformPoint(new Vector3(0.5f, 6.5f, 0f)));
+                Vector3 point = ship.Find("MovingArea/End_C").position;
+                Move(game);
+                string[] fields = File.ReadAllLines("TrainingFalcon.txt")[1].Split(',');
+                Assert.Equal(new[] { point.x, point.y, -1f, 120f }, fields.Select(f => float.Parse(f, CultureInfo.InvariantCulture)));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
             Engine.SetKey(KeyCode.F12, true);
             Engine.Frame();
             Engine.SetKey(KeyCode.F12, false);
@@ -301,6 +322,27 @@ public class TrainingTests
             Scenes.RecordMoves = false;
             Directory.SetCurrentDirectory(dir);
         }
+    }
+
+    [Fact]
+    public void CritRolledTwiceInOneFrameActsOnce()
+    {
+        using var game = new Game();
+        Training(game);
+        WaitHint(game, "IS_0_HINT_1");
+        ShipScript ship = GameObject.FindWithTag("Player").GetComponent<ShipScript>();
+        game.Until(() => ship.GetComponent<MovingCrit>() != null, "the ship's crits");
+        PolygonCollider2D area = ship.transform.Find("MovingArea").GetComponent<PolygonCollider2D>();
+        float reach = area.GetPath(0)[3].y;
+
+        // Two shells from behind in one frame: this seed rolls a moving crit for both.
+        Random.InitState(321);
+        ship.Hit(1f, 1f, 0, BattleTests.Shell(ship.transform.up));
+        ship.Hit(1f, 1f, 0, BattleTests.Shell(ship.transform.up));
+        game.Until(() => ship.CritDescription.text.Length > 0, "the crit shown");
+        Assert.Equal(reach * 0.5f, area.GetPath(0)[3].y, 3);
+        string text = ship.CritDescription.text;
+        Assert.Equal(text.IndexOf(Text("MOVE_CRIT_HINT")), text.LastIndexOf(Text("MOVE_CRIT_HINT")));
     }
 
     [Fact]

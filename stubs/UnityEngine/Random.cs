@@ -5,6 +5,12 @@ namespace UnityEngine
     {
         private static System.Random generator = new System.Random();
 
+        // Seeds the generator: the numbers that follow are the same for the same seed.
+        public static void InitState(int seed)
+        {
+            generator = new System.Random(seed);
+        }
+
         // Float: min and max both inclusive.
         public static float Range(float min, float max)
         {
