@@ -167,6 +167,7 @@ public class BattleTests
         ship.Hit(1f, 1f, 255, Shell(heading));
         ship.Hit(1f, 1f, 255, Shell(heading));
         game.Until(() => landed == 3, "both crits back from the server");
+        // What the last one queued runs on the next frame.
         Engine.Frame();
         Engine.Frame();
         ICritical[] running = ship.GetComponents<ICritical>().Where(c => c.enabled).ToArray();
