@@ -86,6 +86,7 @@ public class ModuleItem : MonoBehaviour
         {
             if (gameObject.activeInHierarchy)
             {
+                StopAllCoroutines();
                 StartCoroutine(CoDeliver());
             }
         }
@@ -152,7 +153,7 @@ public class ModuleItem : MonoBehaviour
                 delta                  += Time.deltaTime;
                 // Example: availability 1000, server 990, delta 0.5 gives 9.5 seconds left; with
                 // DeliveryTime 60 progress is (60 - 9.5) / 60, about 0.84.
-                var time_left          =  AvailabilityTime - server_time - delta;
+                var time_left          =  Mathf.Max(0f, AvailabilityTime - server_time - delta);
                 var progress           =  (Module.DeliveryTime - time_left) / Module.DeliveryTime;
                 Progress.Value         =  progress;
                 if (IsSelected)

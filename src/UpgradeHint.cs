@@ -88,7 +88,7 @@ public class UpgradeHint : MonoBehaviour
 
 	/// <summary>
 	/// Toggle callback; it runs even when the toggle turns off, so every category control is locked
-	/// again first.
+	/// again first, but only the toggle turning on starts the next step.
 	/// </summary>
 	public void OnCategoryClick(bool value)
 	{
@@ -102,6 +102,9 @@ public class UpgradeHint : MonoBehaviour
 		engineTgl.interactable = false;
 		categoryHint2.gameObject.SetActive(false);
 		buyBtn.interactable = false;
+
+		if(!value)
+			return;
 
 		if(isFirstPart)
 			OnCategoryOpen();

@@ -109,6 +109,27 @@ public class ShipsTests
     }
 
     [Fact]
+    public void ModuleDeliveryReportsOncePerFrameAfterAnotherPurchase()
+    {
+        using var game = Hangar();
+        UpgradeShipPanel panel = OpenModule(game, ShipModule.Type.Ability, 1);
+        ModuleItem first = Shown<ModuleItem>(game, m => m.GetCurrentModule().Id == 1, "module 1");
+        Click(panel.BuyButton);
+        Yes(game);
+        game.Until(() => panel.BoostButton.gameObject.activeInHierarchy, "the first delivery");
+        ModuleItem second = Shown<ModuleItem>(game, m => m.GetCurrentModule().Id == 2, "module 2");
+        Click(second.GetComponent<Toggle>());
+        Click(panel.BuyButton);
+        Yes(game);
+        game.Until(() => second.Progress.Value > 0, "the second delivery");
+        Click(first.GetComponent<Toggle>());
+        int reports = 0;
+        first.OnModuleDeliveryProgres += (price, progress, left) => reports++;
+        Engine.Frame();
+        Assert.Equal(1, reports);
+    }
+
+    [Fact]
     public void ModuleArrivesWhenItsTimePasses()
     {
         Catalogue.Module weapon = Catalogue.FindShip(0).Modules[5];
@@ -237,6 +258,46 @@ public class ShipsTests
         game.Click("Categories/Abilities");
         game.Until(() => game.Shows("Modules cost credits and loot."), "the module hint");
         Assert.Equal(0, UserManager.GetInstance().GetHangarCurrentHint());
+    }
+
+    [Fact]
+    public void TutorialSecondPartLeadsToTheEngineModuleOnce()
+    {
+        using var game = Hangar();
+        lock (game.Server.Sync)
+        {
+            Me(game).Ships[0].Modules[0] = 1;
+            Me(game).Ships[0].Modules[2] = 1;
+        }
+        UserManager.GetInstance().TrainingBattleDone();
+        game.Until(() => UserManager.GetInstance().IsTrainingBattleDone(), "the training battle's end");
+        UserManager.GetInstance().SaveCurrentHint(0);
+        game.Start();
+        game.ToHangar();
+        game.Until(() => game.Shows("Good fight, pilot!"), "the second part's hint");
+        game.Click("HintWnd/Window/Next");
+        game.Until(() => game.Shows("Open the ship shop again.") && Commands.Find("Canvas/ShipsButton").GetComponent<Button>().interactable, "the shop hint");
+        game.Click("Canvas/ShipsButton");
+        ShipShopItem falcon = Shown<ShipShopItem>(game, i => i.GetShipInfo() != null && i.GetShipInfo().Id == 0 && i.DetailsButton.interactable, "the upgrade button");
+        Click(falcon.DetailsButton);
+        UpgradeShipPanel panel = Shown<UpgradeShipPanel>(game, p => p.gameObject.activeInHierarchy, "the upgrade panel");
+        game.Until(() => game.Shows("Open the Abilities category."), "the category hint");
+        game.Click("Categories/Abilities");
+        ModuleItem ability = Shown<ModuleItem>(game, m => m.GetCurrentModule().Id == 1, "module 1");
+        game.Until(() => game.Shows("Select the highlighted module."), "the module hint");
+        Click(ability.GetComponent<Toggle>());
+        game.Until(() => game.Shows("Press Buy to order the module."), "the buy hint");
+        Click(panel.BuyButton);
+        Yes(game);
+        game.Until(() => game.Shows("Modules take time to arrive.") && panel.BoostButton.gameObject.activeInHierarchy, "the boost hint");
+        Click(panel.BoostButton);
+        Yes(game);
+        game.Until(() => game.Shows("Now open the Engine category."), "the engine hint");
+        game.Click("Categories/Engine");
+        ModuleItem engine = Shown<ModuleItem>(game, m => m.GetCurrentModule().Id == 4, "module 4");
+        game.Until(() => game.Shows("Select the highlighted engine module."), "the engine module hint");
+        Engine.RunSeconds(1);
+        Assert.Single(engine.transform.Cast<Transform>(), child => child.name == "ModuleHighlight(Clone)");
     }
 
     [Fact]
