@@ -173,7 +173,10 @@ public class CurrentShip : MonoBehaviour
     void OnDestroy()
     {
         // Removes the handler so the manager does not call into a destroyed object.
-        UserManager.GetInstance().OnSquadMemberUpdate -= OnSquadMemberUpdate;
+        if (UserManager.GetInstance() != null)
+        {
+            UserManager.GetInstance().OnSquadMemberUpdate -= OnSquadMemberUpdate;
+        }
     }
 
     /// <summary>

@@ -49,17 +49,18 @@ public class LocalizationManager
 
         if (CurrentLanguage != lang)
         {
-            // CurrentLanguage changes even when the file fails to load. The old table then stays
-            // in use, because clearing happens only after parsing succeeds.
-            CurrentLanguage = lang;
+            // A file that fails to load keeps the old language and its table, so a later change
+            // to the same language tries again.
+            bool is_changed = LoadLanguageFile(GetLanguageFileName(lang));
 
-            bool is_changed = LoadLanguageFile(GetLanguageFileName(CurrentLanguage));
-
-            if (is_changed)            
+            if (is_changed)
+            {
+                CurrentLanguage = lang;
                 Dispatcher.instance.InvokeOnMainThread(() => {
                     if (OnLanguageChanged != null)
                         OnLanguageChanged();
                 });
+            }
         }
     }
 
@@ -78,7 +79,7 @@ public class LocalizationManager
             xmlDoc.LoadXml(xmlText.text);
 
             XmlNodeList text_nodes = xmlDoc.GetElementsByTagName("text");
-            LocalizedStrings.Clear();
+            Dictionary<string, string> strings = new Dictionary<string, string>();
 
             for (int i = 0; i < text_nodes.Count; i++)
             {
@@ -86,10 +87,12 @@ public class LocalizationManager
 
                 XmlAttribute keyAttribute = textElement.GetAttributeNode("key");                
 
-                // A duplicate key or a text element without a key throws here. That leaves the
-                // table partly filled and returns false.
-                LocalizedStrings.Add(keyAttribute.InnerText, textElement.InnerText);
+                // A duplicate key or a text element without a key throws here. That keeps the old
+                // table and returns false.
+                strings.Add(keyAttribute.InnerText, textElement.InnerText);
             }
+
+            LocalizedStrings = strings;
         }
         catch(System.Exception ex)
         {

@@ -47,6 +47,7 @@ public class LockScreen : MonoBehaviour
 		{
 			isEnabled = true;
 			timeLeft = RestartTime;
+			StopAllCoroutines();
 			StartCoroutine(CoTimeout());
 		}
 		else

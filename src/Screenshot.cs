@@ -19,7 +19,7 @@ public class Screenshot : MonoBehaviour
  
 	void Update ()
 	{
-		if (Input.GetKey (screenShotKey)) {
+		if (Input.GetKeyDown (screenShotKey)) {
 			string name;
 			do {
 				screenshotCount++;

@@ -279,7 +279,10 @@ public class UpgradeShipPanel : MonoBehaviour
     /// </summary>
     private void OnModuleSelected(IModule module)
     {
-        PlayUISound();
+        if (module != SelectedModule)
+        {
+            PlayUISound();
+        }
         SelectedModule = module;
         AbilityPanel.gameObject.SetActive(false);
         ResetAllDiffs();

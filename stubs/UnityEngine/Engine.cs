@@ -31,8 +31,8 @@
 //                                       objects, inactive ones included; null if none.
 //   Engine.SetMouse(Vector3 position, bool leftDown), Engine.SetKey(KeyCode key, bool down),
 //   Engine.SetTouches(params Touch[] touches)
-//                                       input as the next frames see it; GetMouseButtonDown lasts
-//                                       for one frame.
+//                                       input as the next frames see it; GetMouseButtonDown and
+//                                       GetKeyDown last for one frame.
 //   Engine.ResourcesPath                the folder Resources.Load reads (default: the Resources folder
 //                                       beside the running program, AppContext.BaseDirectory).
 using System;

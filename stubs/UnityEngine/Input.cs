@@ -10,6 +10,7 @@ namespace UnityEngine
         internal static readonly bool[] mouseButtons = new bool[3];
         internal static readonly bool[] mouseDown = new bool[3];
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         internal static Touch[] touchList = new Touch[0];
         public static Vector3 mousePosition { get { return mouse; } }
         public static int touchCount { get { return touchList.Length; } }
@@ -24,6 +25,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && mouseButtons[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && mouseDown[button]; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         internal static void SetMouse(Vector3 position, bool leftDown)
         {
@@ -36,7 +38,10 @@ namespace UnityEngine
         internal static void SetKey(KeyCode key, bool down)
         {
             if (down)
-                keys.Add(key);
+            {
+                if (keys.Add(key))
+                    keysDown.Add(key);
+            }
             else
                 keys.Remove(key);
         }
@@ -45,6 +50,7 @@ namespace UnityEngine
         {
             for (int i = 0; i < 3; i++)
                 mouseDown[i] = false;
+            keysDown.Clear();
         }
 
         internal static void Reset()
