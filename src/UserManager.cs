@@ -2898,11 +2898,11 @@ public class UserManager
         }
         if (SquadInfo.FindAll(member => member.user_id == user_id).Count == 0)
         {
-            CInviteSquad cmd = new CInviteSquad(user_id);
-            NetworkManager.GetInstance().Send(cmd, (int)NetworkManager.ConnectionType.Control);
             // The member is added as Invited before the server replies. UpdateSquadMemberInfo
             // changes or removes the entry later.
             SquadInfo.Add(new SquadMemberInfo() { user_id = user_id, status = SquadMemberStatus.Invited });
+            CInviteSquad cmd = new CInviteSquad(user_id);
+            NetworkManager.GetInstance().Send(cmd, (int)NetworkManager.ConnectionType.Control);
             Dispatcher.instance.InvokeOnMainThread(
             delegate ()
             {
