@@ -51,8 +51,11 @@ public static partial class Scenes
             script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(script, value);
         }
 
-        /// <summary>The avatar, name, level and callsign widget; a click opens the player's full info.</summary>
-        static AvatarNicknameScript AvatarNickname(Transform parent, PlayerFullInfoScript fullInfo)
+        /// <summary>
+        /// The avatar, name, level, callsign and rating icon widget (a chat's item has no rating icon);
+        /// a click opens the player's full info.
+        /// </summary>
+        static AvatarNicknameScript AvatarNickname(Transform parent, PlayerFullInfoScript fullInfo, bool raiting = true)
         {
             AvatarNicknameScript avatar = Ui.Add<AvatarNicknameScript>("AvatarNickname", parent);
             avatar.Avatar = avatar.gameObject.AddComponent<Image>();
@@ -60,6 +63,11 @@ public static partial class Scenes
             avatar.NickName = Ui.Text("NickName", avatar.transform);
             avatar.Level = Ui.Text("Level", Ui.Obj("LevelBox", avatar.transform).transform);
             Ui.Fill(avatar);
+            if (!raiting)
+            {
+                Object.DestroyImmediate(avatar.RaitingImg.gameObject);
+                avatar.RaitingImg = null;
+            }
             avatar.PlayerFullInfoPrefab = fullInfo;
             avatar.gameObject.AddComponent<Button>().onClick.AddListener(avatar.OnAvatarClick);
             return avatar;
@@ -155,7 +163,7 @@ public static partial class Scenes
             GameObject summaryRoot = Engine.MakePrefab("Chat");
             summaryRoot.AddComponent<Button>();
             MessageSummaryItem summaryItem = summaryRoot.AddComponent<MessageSummaryItem>();
-            summaryItem.AvatarNicknamePrefab = AvatarNickname(summaryRoot.transform, fullInfo).gameObject;
+            summaryItem.AvatarNicknamePrefab = AvatarNickname(summaryRoot.transform, fullInfo, false).gameObject;
             summaryItem.MessagePreview = Ui.Text("Preview", summaryRoot.transform);
             summaryItem.UnreadImage = Ui.Text("Unread", summaryRoot.transform, "new").gameObject;
             summaryItem.SelectedImage = Ui.Text("Selected", summaryRoot.transform, ">").gameObject;

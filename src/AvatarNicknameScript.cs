@@ -47,7 +47,10 @@ public class AvatarNicknameScript : MonoBehaviour
             OnLineImage.color     = Color.green;
             Avatar.sprite         = Resources.Load<Sprite>("Icons/shape088_style01_color08");
             CanShowFullInfo = false;
-            RaitingImg.gameObject.SetActive(false);
+            if (RaitingImg)
+            {
+                RaitingImg.gameObject.SetActive(false);
+            }
             Callsign.gameObject.SetActive(false);
         }
         else

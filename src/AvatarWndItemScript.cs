@@ -275,6 +275,7 @@ public class AvatarWndItemScript : MonoBehaviour
   {
     // The hint is reset first because this item can be filled again with another avatar's data.
     BonusHintPanel.SetActive(false);
+    HintIsShown = false;
 
     AvatarID = id;
     Type = avatarType;

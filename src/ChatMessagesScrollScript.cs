@@ -31,6 +31,7 @@ public class ChatMessagesScrollScript : MonoBehaviour
     void OnDestroy()
     {
         UserManager.GetInstance().OnNewMessage -= OnNewMessage;
+        UserManager.GetInstance().OnMessageHistoryDeleted -= OnMessageHistoryDeleted;
     }
 
     void Init()
@@ -93,8 +94,13 @@ public class ChatMessagesScrollScript : MonoBehaviour
         {
             instance = MessageItemsCache[0];
             MessageItemsCache.RemoveAt(0);
+            instance.transform.SetParent(transform);
+            instance.SetActive(true);
         }
-        instance = Instantiate(MessageItemPrefab, transform);
+        else
+        {
+            instance = Instantiate(MessageItemPrefab, transform);
+        }
         var message_info = instance.GetComponent<MessageItemScript>();
         if (message.Direction == UserMessageDirection.Incoming)
         {
@@ -178,6 +184,8 @@ public class ChatMessagesScrollScript : MonoBehaviour
     {
         UserManager.GetInstance().DeleteChat(CurrentChatFriendId);
         CurrentChatFriendId = 0;
+        RemoveAllMessageInstances();
+        InputPanel.SetUserId(0);
     }
 
     void OnMessageHistoryDeleted(int friend_id)
@@ -185,6 +193,8 @@ public class ChatMessagesScrollScript : MonoBehaviour
         if (CurrentChatFriendId == friend_id)
         {
             CurrentChatFriendId = 0;
+            RemoveAllMessageInstances();
+            InputPanel.SetUserId(0);
         }
     }
 }

@@ -11,7 +11,7 @@ public class FriendsListPanel : MonoBehaviour
 	public GameObject ShortInfoPrefab;
 	public GameObject Content;
 	public Text NoFriendsText;
-	private HashSet<int> FriendsList;
+	private HashSet<int> FriendsList = new HashSet<int>();
 	private Dictionary<int, GameObject> ShortInfoInstances;
 	private FriendsWndController.WindowMode Mode;
 	private bool NoFriendsShown = true;
@@ -19,13 +19,12 @@ public class FriendsListPanel : MonoBehaviour
 	public void SetMode(FriendsWndController.WindowMode mode)
 	{
 		Mode = mode;
+		// Cleared below when an item is shown in the new mode.
+		NoFriendsShown = true;
 		// Called before Start has created the dictionary, so there are no items yet, and the mode
 		// is only stored for GetShortInfo to use later.
 		if (ShortInfoInstances == null)
 		{
-			// NoFriendsShown is only ever cleared inside the loop, so after switching modes it can
-			// stay false even when every item is now hidden.
-			NoFriendsShown = true;
 			return;
 		}
 		foreach (var pair in ShortInfoInstances)

@@ -218,10 +218,12 @@ public class LobbyScript : MonoBehaviour
         {
             if (status == SquadMemberStatus.WaitingSquadBattle)
             {
-                isWaitingSquadBattleStart = true;
-                // A new countdown is started on each waiting update; older loops end only when the
-                // flag clears or their 30 seconds run out.
-                StartCoroutine(CoTimer());
+                // A repeated waiting update keeps the countdown already running.
+                if (!isWaitingSquadBattleStart)
+                {
+                    isWaitingSquadBattleStart = true;
+                    StartCoroutine(CoTimer());
+                }
             }
             else
             {

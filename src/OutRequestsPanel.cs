@@ -10,7 +10,7 @@ public class OutRequestsPanel : MonoBehaviour
 {
     public GameObject                   ShortInfoPrefab;
     public GameObject                   Content;
-    private HashSet<int>                PendingOutList;
+    private HashSet<int>                PendingOutList = new HashSet<int>();
     private Dictionary<int, GameObject> ShortInfoInstances;
     public Text                         NoOutgoingText;
 
@@ -139,7 +139,7 @@ public class OutRequestsPanel : MonoBehaviour
 
     void UpdateEmptyListText()
     {
-        // PendingOutList is null until the first successful load, which counts as an empty list.
+        // PendingOutList stays empty until the first successful load.
         if (PendingOutList == null || PendingOutList.Count <= 0)
         {
             NoOutgoingText.gameObject.SetActive(true);

@@ -69,10 +69,9 @@ public class UserShortInfoPanelScript : MonoBehaviour
         {
             case RelationCode.Friend:
             {
-                // For a friend both buttons are hidden, even though the delete label is still
-                // updated.
+                // A friend can only be removed.
                 AddFriendButton.gameObject.SetActive(false);
-                DeleteFriendButton.gameObject.SetActive(false);
+                DeleteFriendButton.gameObject.SetActive(true);
                 if (DeleteButtonTextLocalization != null)
                 {
                     DeleteButtonTextLocalization.UpdateText("REMOVE_FRIEND_BTN");

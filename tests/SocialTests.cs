@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -129,6 +131,36 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheFriendsWindowOpenedAsSquadNewsArrivesListsItsFriends()
+    {
+        using Game game = Hangar();
+        using Player bravo = Player.Named(game.Server.Port, "Bravo");
+        Befriend(game, bravo);
+        bravo.Send(new CInviteSquad(MyId()));
+        game.Until(() => game.Shows(string.Format(T("SQ_JOIN_MESSAGE"), "Bravo")), "the join prompt");
+        Engine.Frame();
+        Commands.Click(Box + "Yes");
+        // The squad's news is in (its members' names wait for the next frame) when the friends
+        // window opens for the first time, with no frame between.
+        Assert.True(SpinWait.SpinUntil(() => UserManager.GetInstance().GetThisPlayerSquadStatus() == SquadMemberStatus.Active, 20000), "joined Bravo's squad");
+        TextWriter console = System.Console.Out;
+        var output = new StringWriter();
+        System.Console.SetOut(output);
+        try
+        {
+            Commands.Click("Canvas/SquadPanel/Friends/Button");
+            Engine.Frame();
+            Engine.Frame();
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        Assert.False(output.ToString().Contains("Exception"), output.ToString());
+        game.Until(() => Row("FriendsList", "Bravo") != null, "Bravo's row");
+    }
+
+    [Fact]
     public void AnEmptySearchAndANameNobodyHasShowTheirMessages()
     {
         using Game game = Hangar();
@@ -249,6 +281,9 @@ public class SocialTests
         bravo.Send(new CSquadMessage("Go team"));
         game.Click("Canvas/SquadPanel/Chat/Button");
         game.Until(() => Message("Go team") != null, "the squad chat");
+        AvatarNicknameScript squadChat = Object.FindObjectsOfType<MessageSummaryItem>().Single().AvatarNicknamePrefab.GetComponent<AvatarNicknameScript>();
+        Assert.Equal(T("SQUAD_MESSAGE_HEADER_DEFAULT"), squadChat.NickName.text);
+        Assert.False(squadChat.Callsign.gameObject.activeSelf);
         Write(game, "Ready");
         Assert.Equal("Ready", bravo.WaitFor<SSquadMessage>().Message);
         game.Click("ChatWnd(Clone)/Back");
