@@ -22,10 +22,6 @@ public class MapLimit : MonoBehaviour
     /// Ссылка на скрипт тестовой сцены битвы
     /// </summary>
     TestBattleSceneScript battleScript;
-    /// <summary>
-    /// Сервер сообщил об окончании битвы
-    /// </summary>
-    bool battleEnded;
 
     /// <summary>
     /// Стартовая подготовка - построить границу карты и подписаться на окончание битвы
@@ -119,7 +115,7 @@ public class MapLimit : MonoBehaviour
 
         // A player ship that dies inside the zone does not give autopilot back to the battle
         // script.
-        if (battleScript != null && !battleEnded && ShipComponent.IsThisPlayerControlled() && ShipComponent.health > 0)
+        if (battleScript != null && ShipComponent.IsThisPlayerControlled() && ShipComponent.health > 0)
         {
             battleScript.Autopilot = true;
         }
@@ -131,12 +127,12 @@ public class MapLimit : MonoBehaviour
     private void OnBattleEndEvent()
     {
         // Больше не включаем автопилот
-        battleEnded = true;
         if (battleScript != null)
         {
             // After the battle ends, leaving the zone no longer turns the battle script's
             // autopilot on.
             battleScript.Autopilot = false;
+            battleScript = null;
         }
     }
 }
